@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Unlight.Network
+{
+public class Config
+    {
+
+    }
+}
