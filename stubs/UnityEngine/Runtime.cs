@@ -110,6 +110,46 @@ namespace UnityEngine
 
         /// <summary>Where an object is on the screen: a UI object's rect centre, else the main camera's projection.</summary>
         public static Vector2 ScreenPosition(GameObject g) { return EventSystems.EventSystem.ScreenPoint(g); }
+
+        /// <summary>The active, enabled components whose class (or a base class) has this name, in hierarchy order.</summary>
+        public static IEnumerable<Component> ActiveComponents(string typeName)
+        {
+            return Engine.LiveComponents(typeof(Component)).Where(c =>
+            {
+                for (var t = c.GetType(); t != null; t = t.BaseType) if (t.Name == typeName) return true;
+                return false;
+            });
+        }
+
+        /// <summary>An active object of that name, else an inactive one.</summary>
+        public static GameObject FindAny(string name)
+        {
+            return GameObject.Find(name) ?? Engine.AllObjects().FirstOrDefault(g => g.name == name);
+        }
+
+        /// <summary>Types into the object's input field as a person does; false if it has none.</summary>
+        public static bool TypeInto(GameObject g, string text)
+        {
+            var field = g.GetComponent<UI.InputField>();
+            if (field == null) return false;
+            field.Type(text);
+            return true;
+        }
+
+        /// <summary>What a person sees of an object: its texts, sprites, and disabled buttons.</summary>
+        public static IEnumerable<string> Describe(GameObject g)
+        {
+            foreach (var c in g.components)
+            {
+                if (c is UI.Text) yield return "text=\"" + ((UI.Text)c).text + "\"";
+                else if (c is TMPro.TMP_Text) yield return "text=\"" + ((TMPro.TMP_Text)c).text + "\"";
+                else if (c is UI.InputField) yield return "input=\"" + ((UI.InputField)c).text + "\"";
+                else if (c is UI.Image && ((UI.Image)c).sprite != null) yield return "sprite=" + ((UI.Image)c).sprite.name;
+                else if (c is SpriteRenderer && ((SpriteRenderer)c).sprite != null) yield return "sprite=" + ((SpriteRenderer)c).sprite.name;
+                if (c is UI.Selectable && !((UI.Selectable)c).interactable) yield return "(disabled)";
+                if (c is UI.Toggle) yield return ((UI.Toggle)c).isOn ? "(on)" : "(off)";
+            }
+        }
     }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }
