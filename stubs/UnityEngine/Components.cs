@@ -23,8 +23,11 @@ namespace UnityEngine
     {
         public Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { this.format = format; }
+        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
         public void ReadPixels(Rect source, int destX, int destY) { }
+        public void SetPixel(int x, int y, Color color) { }
+        public Color GetPixelBilinear(float u, float v) { return Color.white; }
         public void Apply() { }
     }
 

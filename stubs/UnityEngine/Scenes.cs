@@ -94,7 +94,8 @@ namespace UnityEngine.SceneManagement
             while (pending.Count > 0)
             {
                 var p = pending[0];
-                Load(p.Key, p.Value);
+                if (File.Exists(Path.Combine(SceneFiles.ScenesPath, p.Key + ".json"))) Load(p.Key, p.Value);
+                else Debug.LogError("Scene '" + p.Key + "' couldn't be loaded because it has not been added to the build settings");
                 pending.RemoveAt(0);
             }
         }
@@ -390,10 +391,34 @@ namespace UnityEngine
             FieldInfo f = null;
             for (var t = tt; t != null && f == null; t = t.BaseType)
                 f = t.GetField(member, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (f != null && typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType))
+            {
+                var ev = (Events.UnityEventBase)(f.GetValue(target) ?? Activator.CreateInstance(f.FieldType));
+                foreach (var call in value.ValueKind == JsonValueKind.Array ? value.EnumerateArray().Select(e => e.GetString()) : new[] { value.GetString() })
+                    AddCall(ev, call, byName);
+                f.SetValue(target, ev);
+                return;
+            }
             if (f != null) { f.SetValue(target, Convert(value, f.FieldType, byName)); return; }
             var p = tt.GetProperty(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (p == null || !p.CanWrite) throw new ArgumentException(tt.Name + " has no member " + member);
             p.SetValue(target, Convert(value, p.PropertyType, byName));
+        }
+
+        /// <summary>A persistent listener "Object/Type.Method": that method of the object's component.</summary>
+        static void AddCall(Events.UnityEventBase ev, string call, Dictionary<string, GameObject> byName)
+        {
+            int slash = call.LastIndexOf('/'), dot = call.LastIndexOf('.');
+            string objName = call.Substring(0, slash), typeName = call.Substring(slash + 1, dot - slash - 1), method = call.Substring(dot + 1);
+            GameObject g;
+            if (!byName.TryGetValue(objName, out g)) g = GameObject.Find(objName);
+            if (g == null) throw new ArgumentException("No object " + objName + " for the listener " + call);
+            var comp = g.components.FirstOrDefault(c => NameChain(c.GetType()).Contains(typeName));
+            if (comp == null) throw new ArgumentException(objName + " has no component " + typeName);
+            var m = comp.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(x => x.Name == method && x.GetParameters().Length <= 1).OrderByDescending(x => x.GetParameters().Length).FirstOrDefault();
+            if (m == null) throw new ArgumentException(typeName + " has no method " + method);
+            ev.AddPersistent(comp, m);
         }
 
         static IEnumerable<string> NameChain(Type t)

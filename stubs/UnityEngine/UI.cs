@@ -11,12 +11,30 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
+    /// <summary>Holds the listeners a script adds and those the scene file wires (persistent:
+    /// a method of a component, called with the event's argument when it takes one).</summary>
     [Serializable]
     public abstract class UnityEventBase
     {
         [NonSerialized] internal List<Delegate> calls = new List<Delegate>();
+        internal List<KeyValuePair<object, System.Reflection.MethodInfo>> persistent = new List<KeyValuePair<object, System.Reflection.MethodInfo>>();
         public void RemoveAllListeners() { calls.Clear(); }
         public int GetListenerCount() { return calls.Count; }
+
+        internal void AddPersistent(object target, System.Reflection.MethodInfo method)
+        {
+            persistent.Add(new KeyValuePair<object, System.Reflection.MethodInfo>(target, method));
+        }
+
+        protected void InvokePersistent(object[] args)
+        {
+            foreach (var p in persistent.ToArray())
+            {
+                var ps = p.Value.GetParameters();
+                try { p.Value.Invoke(p.Key, ps.Length == 0 ? null : args); }
+                catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            }
+        }
     }
 
     [Serializable]
@@ -24,7 +42,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { calls.Add(call); }
         public void RemoveListener(UnityAction call) { calls.Remove(call); }
-        public void Invoke() { foreach (UnityAction c in calls.ToArray()) c(); }
+        public void Invoke() { InvokePersistent(new object[0]); foreach (UnityAction c in calls.ToArray()) c(); }
     }
 
     [Serializable]
@@ -32,7 +50,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in calls.ToArray()) c(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(new object[] { arg0 }); foreach (UnityAction<T0> c in calls.ToArray()) c(arg0); }
     }
 }
 

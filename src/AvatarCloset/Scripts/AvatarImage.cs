@@ -1,7 +1,6 @@
 #region
 using System.Collections;
 using DG.Tweening;
-using Stores;
 using Unlight;
 using Unlight.Models;
 using UnityEngine;

@@ -6,7 +6,6 @@ using DG.Tweening;
 using Unlight.Models;
 
 using Unlight;
-using Unlight.Models.Skills;
 
 public class Table : MonoBehaviour
 {

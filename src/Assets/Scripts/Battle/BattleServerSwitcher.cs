@@ -1,7 +1,6 @@
 using Unlight;
 using Unlight.Models;
 using UnityEngine;
-using Unlight.Battle;
 
 public class BattleServerSwitcher
 {

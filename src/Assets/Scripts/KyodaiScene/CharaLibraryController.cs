@@ -1,13 +1,9 @@
 using System.Collections;
 using System.Linq;
 using System.Collections.Generic;
-using UI;
 using UnityEngine;
 using Unlight.Models;
 using UnityEngine.UI;
-using Unlight.Models.Bind;
-using Unlight.UUnit;
-using Unlight.Battle.Commands;
 
 public class CharaLibraryController : BaseController {
 	#region event args.

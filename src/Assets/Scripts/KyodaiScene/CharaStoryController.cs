@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
-using UI;
 using UnityEngine;
 using Unlight.Models;
 using UnityEngine.UI;
-using Unlight.Models.Bind;
-using Unlight.UUnit;
-using Unlight.Battle.Commands;
 
 public class CharaStoryController : BaseController {
 	#region event args.

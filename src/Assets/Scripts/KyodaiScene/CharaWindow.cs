@@ -1,11 +1,7 @@
 using System.Collections.Generic;
-using UI;
 using UnityEngine;
 using Unlight.Models;
 using UnityEngine.UI;
-using Unlight.Models.Bind;
-using Unlight.UUnit;
-using Unlight.Battle.Commands;
 
 public class CharaWindow : BaseController {
 

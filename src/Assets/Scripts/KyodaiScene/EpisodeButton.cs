@@ -2,13 +2,9 @@ using System.Linq;
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using UI;
 using UnityEngine;
 using Unlight.Models;
 using UnityEngine.UI;
-using Unlight.Models.Bind;
-using Unlight.UUnit;
-using Unlight.Battle.Commands;
 
 public class EpisodeButton : BaseController {
 

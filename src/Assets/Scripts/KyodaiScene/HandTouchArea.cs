@@ -1,13 +1,9 @@
 using System.Linq;
 using System;
 using DG.Tweening;
-using UI;
 using UnityEngine;
 using Unlight.Models;
 using UnityEngine.UI;
-using Unlight.Models.Bind;
-using Unlight.UUnit;
-using Unlight.Battle.Commands;
 
 public class HandTouchArea : MonoBehaviour, IInputGesture
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic; 
 using Unlight;
 using Unlight.Models;
-using Unlight.Tween;
 using TMPro;
 using DG.Tweening;
 using UnityEngine.UI;

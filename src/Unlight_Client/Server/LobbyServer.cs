@@ -1,0 +1,193 @@
+using System;
+using System.Linq;
+using Unlight.Models;
+using Unlight.Network;
+
+/// <summary>
+/// ロビーサーバ: アバター登録、デッキ、通知、ショップ、移行コードなど
+/// ScAvatarRegistrationInfoのpartsは候補ごとの "パーツID,パーツID,..." を '|' でつないだもの
+/// </summary>
+public class LobbyServer : SessionServer
+{
+    private static LobbyServer instance;
+    private readonly LobbyCommand command;
+
+    public static new LobbyServer Instance
+    {
+        get { return instance ?? (instance = new LobbyServer()); }
+    }
+
+    private LobbyServer()
+    {
+        serverName = "Lobby";
+        command = new LobbyCommand();
+        tv = command;
+    }
+
+    protected override byte[] NegotiationCommand(int uid) { return command.CsNegotiation(uid); }
+    protected override byte[] LoginCommand(string ok, string sign) { return command.CsLogin(ok, sign); }
+    protected override byte[] KeepAliveCommand() { return command.CsKeepAlive(); }
+
+    #region Client To Server
+
+    public void CsLogOut() { Send(command.CsLogout()); }
+    public void CsRetakeRegisterAvatarParts() { Send(command.CsRetakeRegisterAvatarParts()); }
+    public void CsCreateAvatar(string name, string parts, int deck, string deckName) { Send(command.CsCreateAvatar(name, parts, deck, deckName)); }
+
+    /// <summary>
+    /// デッキ作成 (cardsは24枚のカードID)
+    /// </summary>
+    public void CsCreateDeck(string deckName, int nextIdxTwo, int nextIdxThree, int[] c)
+    {
+        Send(command.CsCreateDeck(deckName, nextIdxTwo, nextIdxThree, c[0], c[1], c[2], c[3], c[4], c[5], c[6], c[7], c[8], c[9], c[10], c[11],
+            c[12], c[13], c[14], c[15], c[16], c[17], c[18], c[19], c[20], c[21], c[22], c[23]));
+    }
+
+    /// <summary>
+    /// デッキ更新 (cardsは24枚のカードID)
+    /// </summary>
+    public void CsUpdateDeck(int deckId, int nextIdxTwo, int nextIdxThree, int[] c)
+    {
+        Send(command.CsUpdateDeck(deckId, nextIdxTwo, nextIdxThree, c[0], c[1], c[2], c[3], c[4], c[5], c[6], c[7], c[8], c[9], c[10], c[11],
+            c[12], c[13], c[14], c[15], c[16], c[17], c[18], c[19], c[20], c[21], c[22], c[23]));
+    }
+
+    public void CsUpdateDeckName(int deckId, string deckName) { Send(command.CsUpdateDeckName(deckId, deckName)); }
+    public void CsDeleteDeck(int deckId) { Send(command.CsDeleteDeck(deckId)); }
+    public void CsReadNotice(int invId, int selectIndex) { Send(command.CsReadNotice(invId, selectIndex)); }
+    public void CsNewTransitionCode(string pass) { Send(command.CsNewTransitionCode(pass)); }
+    public void CsSetTransitionCode(string code) { Send(command.CsSetTransitionCode(code)); }
+    public void CsSaveTrasitionCodeOk(string code) { Send(command.CsSaveTrasitionCodeOk(code)); }
+    public void CsBuyRealMoneyItem(int rmItemId) { Send(command.CsBuyRealMoneyItem(rmItemId)); }
+    public void CsCheckRealMoneyItem(string receipt) { Send(command.CsCheckRealMoneyItem(receipt)); }
+    public void CsCheckRealMoneyItemAny() { Send(command.CsCheckRealMoneyItemAny()); }
+    public void CsDecompositionCard(int cardInvId) { Send(command.CsDecompositionCard(cardInvId)); }
+    public void CsCompositionCard(int cardId) { Send(command.CsCompositionCard(cardId)); }
+    public void CsChangeAvatarPart(string attachInvIds) { Send(command.CsChangeAvatarPart(attachInvIds)); }
+    public void CsSendPromoCode(string code) { Send(command.CsSendPromoCode(code)); }
+    public void CsDecompositionSurplusCards(bool includeGoldCard) { Send(command.CsDecompositionSurplusCards(includeGoldCard)); }
+    public void CsDecompositionSurplusCardsConfirmed() { Send(command.CsDecompositionSurplusCardsConfirmed()); }
+    public void CsRecieveAchievementReward(int achievementInvId) { Send(command.CsRecieveAchievementReward(achievementInvId)); }
+    public void CsBuyStory(int libId, int num) { Send(command.CsBuyStory(libId, num)); }
+
+    #endregion
+
+    #region Server To Client
+
+    public void ScReloginOk() { Logging("ScReloginOk"); }
+
+    public void ScAvatarRegistrationInfo(string name, string parts, string deck)
+    {
+        Player.Instance.ResistrationInfo = parts.Split('|');
+        Player.Instance.SetState(PlayerState.AvatarRegister);
+        if (RegisterController.Instance != null)
+        {
+            RegisterController.Instance.SetAvatarImage(Player.Instance.ResistrationInfo);
+        }
+    }
+
+    public void ScNews(string news) { Logging("ScNews", news); }
+
+    public void ScCreateAvatarSuccess(bool result)
+    {
+        if (RegisterController.Instance == null)
+        {
+            return;
+        }
+        if (result)
+        {
+            RegisterController.Instance.SuccessCreateAvatar();
+        }
+        else
+        {
+            RegisterController.Instance.FailedCreateAvatar();
+        }
+    }
+
+    public void ScCheckAvatarName(bool result) { Logging("ScCheckAvatarName", result); }
+    public void ScEquipChangeSucc(int index, string partInvIDs, int deck, int playState) { Logging("ScEquipChangeSucc", index, partInvIDs); }
+    public void ScGetPart(int invID, int partID) { Logging("ScGetPart", invID, partID); }
+
+    public void ScDataServerInfo(string address, int portNum)
+    {
+        DataServer.Instance.Connect(address, portNum);
+        DataServer.Instance.Negotiation();
+    }
+
+    public void ScMatchServerInfo(string address, int portNum) { Logging("ScMatchServerInfo", address, portNum); }
+    public void ScCreateDeckOk(int deckId, int lastSortOrder, bool result, string deckName, int nextIdxTwo, int nextIdxThree, int[] cardIds) { Logging("ScCreateDeckOk", deckId); }
+    public void ScUpdateDeckOk(int deckId, int lastSortOrder, bool result, int nextIdxTwo, int nextIdxThree, int[] cardIds) { Logging("ScUpdateDeckOk", deckId); }
+    public void ScUpdateDeckNameOk(int deckId, string deckName) { Logging("ScUpdateDeckNameOk", deckId); }
+    public void ScDeleteDeckOk(int deckId) { Logging("ScDeleteDeckOk", deckId); }
+
+    public void ScGetCard(int invID, int cardID)
+    {
+        Player.Instance.Avatar.AddCard(invID, cardID);
+    }
+
+    public void ScAddItemInventory(int[] ids, int[] itemIds) { Logging("ScAddItemInventory", ids.Length); }
+
+    public void ScUpdateGem(int gem)
+    {
+        Player.Instance.Avatar.SetGems(gem);
+    }
+
+    public void ScTransitionCode(string code, string time)
+    {
+        var option = MainController.Instance.TransitionCodeOption;
+        if (option != null)
+        {
+            option.TransitionCode(code, time);
+        }
+    }
+
+    /// <summary>
+    /// 移行コードが通った: 1つ目はそのアカウントのパスワード、2つ目は名前
+    /// </summary>
+    public void ScTransitionCodeOk(string pass, string name)
+    {
+        if (RegisterController.Instance != null)
+        {
+            RegisterController.Instance.TransitionCodeOk(pass, name);
+        }
+        else if (MainController.Instance.TransitionCodeOption != null)
+        {
+            MainController.Instance.TransitionCodeOption.TransitionCodeOk(pass, name);
+        }
+    }
+
+    public void ScTransitionCodeFailed()
+    {
+        if (RegisterController.Instance != null)
+        {
+            RegisterController.Instance.TransitionCodeFailed();
+        }
+        else if (MainController.Instance.TransitionCodeOption != null)
+        {
+            MainController.Instance.TransitionCodeOption.TransitionCodeFailed();
+        }
+    }
+
+    public void ScGetLotCards(int[] ids) { Logging("ScGetLotCards", ids.Length); }
+    public void ScUseItemSuccess(int getItemInvId) { Logging("ScUseItemSuccess", getItemInvId); }
+    public void ScDecompositionResult(int getGold, int getSilverHero, int getGoldHero, int getSlaveModel, int getSilverHeroFragment, int getGoldHeroFragment, int getCoin) { Logging("ScDecompositionResult"); }
+    public void ScCompositionResult(int getGold, int getSilverHero, int getGoldHero, int getSlaveModel, int getSilverHeroFragment, int getGoldHeroFragment, int getCoin) { Logging("ScCompositionResult"); }
+    public void ScUpdateNoticeData(int[] nowNotice, int[] stopNotice, int[] popupWindowSelect, string html) { Logging("ScUpdateNoticeData"); }
+    public void ScUpdateAchievementData(int[] getedIds, int[] getableIds, int[] readedIds, string html) { Logging("ScUpdateAchievementData"); }
+    public void ScChangeAvatarPartSucc(int[] attachIds) { Logging("ScChangeAvatarPartSucc"); }
+    public void ScDecompositionSurplusCardsConfirm(int getCardCount, int getGold, int getSilverHero, int getSlaveModel, int getCoin) { Logging("ScDecompositionSurplusCardsConfirm"); }
+    public void ScDecompositionSurplusCardsResult(bool result, int getCardCount, int getGold, int getSilverHero, int getSlaveModel, int getCoin, int[] cardInvIds) { Logging("ScDecompositionSurplusCardsResult"); }
+    public void ScPromoCodeSuccess() { Logging("ScPromoCodeSuccess"); }
+    public void ScUpdateAchievementProgress(int achievementInvId, int resultCode, int invItemInvId) { Logging("ScUpdateAchievementProgress"); }
+    public void ScUpdateStoryNum(int libId, int num) { Logging("ScUpdateStoryNum", libId, num); }
+    public void ScStoryContent(string title, string text, string chapter) { Logging("ScStoryContent", title); }
+
+    public void ScUpdateRGem(int gem)
+    {
+        Player.Instance.Avatar.SetRedGems(gem);
+    }
+
+    public void ScAddPartInventory(int[] ids, int[] itemAmounts) { Logging("ScAddPartInventory", ids.Length); }
+
+    #endregion
+}

@@ -1,0 +1,123 @@
+// Part of the stand-in for the game's servers: the options and the object that starts auth, lobby, data and HTTP together.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace Unlight.StandIn
+{
+    /// <summary>Where the stand-in listens and what it reads. A port of 0 means "pick a free port".</summary>
+    public class ServerOptions
+    {
+        /// <summary>The host the servers listen on and tell the client for its other servers.</summary>
+        public string Host { get; set; } = "localhost";
+        public int AuthPort { get; set; } = 12001;
+        public int LobbyPort { get; set; } = 12002;
+        public int DataPort { get; set; } = 12003;
+        public int MatchPort { get; set; } = 12004;
+        public int BattlePort { get; set; } = 12005;
+        public int HttpPort { get; set; } = 12080;
+        /// <summary>A JSON file that keeps the accounts across restarts; null keeps them in memory only.</summary>
+        public string AccountsFile { get; set; }
+        /// <summary>The promotion code the lobby accepts (for later work).</summary>
+        public string PromoCode { get; set; }
+        public string MasterDataPath { get; set; } = Beside("MasterData");
+        public string WwwPath { get; set; } = Beside("www");
+        public string DataPath { get; set; } = Beside("data");
+
+        static string Beside(string folder) => Path.Combine(AppContext.BaseDirectory, folder);
+    }
+
+    /// <summary>The stand-in game server: new GameServer(options), Start(), Stop(). After Start the ports in use are
+    /// in the properties below (and written back to the options).</summary>
+    public sealed class GameServer : IDisposable
+    {
+        AuthServer auth;
+        LobbyServer lobby;
+        DataServer data;
+        HttpServer http;
+
+        public GameServer(ServerOptions options)
+        {
+            Options = options ?? new ServerOptions();
+            MasterData = new MasterData(Options.MasterDataPath, Log);
+        }
+
+        /// <summary>One line per event: "[lobby] <- CsCreateAvatar name=abc", "[lobby] -> ScCreateAvatarSuccess true".</summary>
+        public event Action<string> Logged;
+
+        public ServerOptions Options { get; }
+        public string Host => Options.Host;
+        public int AuthPort => Options.AuthPort;
+        public int LobbyPort => Options.LobbyPort;
+        public int DataPort => Options.DataPort;
+        /// <summary>Match and battle are not served yet; a port of 0 is resolved to a free one at Start.</summary>
+        public int MatchPort => Options.MatchPort;
+        public int BattlePort => Options.BattlePort;
+        public int HttpPort => Options.HttpPort;
+        public bool IsRunning { get; private set; }
+
+        /// <summary>The lock every handler holds; take it to read or change the accounts from outside.</summary>
+        public object Sync { get; } = new object();
+        public Accounts Accounts { get; private set; }
+        public MasterData MasterData { get; }
+        public List<StarterDeck> StarterDecks { get; private set; }
+        /// <summary>Signed-in sessions: uid to the session key string (lowercase hex of K).</summary>
+        public Dictionary<int, string> Sessions { get; } = new Dictionary<int, string>();
+
+        public void Start()
+        {
+            if (IsRunning) return;
+            Accounts = Accounts.Load(Options.AccountsFile);
+            StarterDecks = StarterDeck.Load(Options.DataPath);
+            auth = new AuthServer(this);
+            lobby = new LobbyServer(this);
+            data = new DataServer(this);
+            http = new HttpServer(this, Options.WwwPath);
+            try
+            {
+                auth.Start(Options.AuthPort);
+                Options.AuthPort = auth.Port;
+                lobby.Start(Options.LobbyPort);
+                Options.LobbyPort = lobby.Port;
+                data.Start(Options.DataPort);
+                Options.DataPort = data.Port;
+                http.Start(Options.HttpPort);
+                Options.HttpPort = http.Port;
+                if (Options.MatchPort == 0) Options.MatchPort = Net.FreePort();
+                if (Options.BattlePort == 0) Options.BattlePort = Net.FreePort();
+            }
+            catch
+            {
+                StopServers();
+                throw;
+            }
+            IsRunning = true;
+            Log("[server] started: auth " + AuthPort + ", lobby " + LobbyPort + ", data " + DataPort + ", http " + HttpPort +
+                " (match " + MatchPort + " and battle " + BattlePort + " not served yet); " +
+                Accounts.List.Count + " accounts" + (Options.AccountsFile != null ? " in " + Options.AccountsFile : " in memory"));
+        }
+
+        public void Stop()
+        {
+            if (!IsRunning) return;
+            IsRunning = false;
+            StopServers();
+            Log("[server] stopped");
+        }
+
+        void StopServers()
+        {
+            auth?.Stop();
+            lobby?.Stop();
+            data?.Stop();
+            http?.Stop();
+        }
+
+        public void Dispose() => Stop();
+
+        public void Log(string line)
+        {
+            try { Logged?.Invoke(line); } catch (Exception) { }
+        }
+    }
+}
