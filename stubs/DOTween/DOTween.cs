@@ -100,7 +100,7 @@ namespace DG.Tweening
             }
             Apply(loop, local, previous < delay ? -1 : previous - delay);
             Call(onUpdate);
-            if (!complete && p >= full)
+            if (!complete && p >= FullDuration)
             {
                 complete = true;
                 Call(onComplete);
@@ -253,24 +253,31 @@ namespace DG.Tweening
             Run(local);
         }
 
+        /// <summary>Runs the items due by that time, in timeline order; items that a callback adds
+        /// and that are due already run in the same pass.</summary>
         void Run(float to)
         {
-            var order = items.Select((it, idx) => new { it, idx }).OrderBy(x => x.it.start).ThenBy(x => x.idx).Select(x => x.it).ToList();
-            foreach (var i in order)
+            int count;
+            do
             {
-                if (!active) return;
-                if (i.start > to) continue;
-                if (i.callback != null)
+                count = items.Count;
+                var order = items.Select((it, idx) => new { it, idx }).OrderBy(x => x.it.start).ThenBy(x => x.idx).Select(x => x.it).ToList();
+                foreach (var i in order)
                 {
-                    if (i.fired) continue;
-                    i.fired = true;
-                    Call(i.callback);
+                    if (!active) return;
+                    if (i.start > to) continue;
+                    if (i.callback != null)
+                    {
+                        if (i.fired) continue;
+                        i.fired = true;
+                        Call(i.callback);
+                    }
+                    else if (!i.tween.complete && i.tween.active)
+                    {
+                        i.tween.Goto(to - i.start);
+                    }
                 }
-                else if (!i.tween.complete && i.tween.active)
-                {
-                    i.tween.Goto(to - i.start);
-                }
-            }
+            } while (items.Count != count);
         }
 
         void RewindItems()

@@ -1,11 +1,10 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// 確認ダイアログ。OK、またははい/いいえのボタンで、渡された処理を実行する。
-/// 表示中に次のダイアログが来たら、閉じた後に順に表示する。
+/// 表示中に次のダイアログが来たら、それに置き換わる (「確認中」の表示が結果に変わる)。
 /// </summary>
 public class Alerter : MonoBehaviour
 {
@@ -39,7 +38,6 @@ public class Alerter : MonoBehaviour
     [SerializeField]
     private GameObject noButton;
 
-    private readonly Queue<Request> waiting = new Queue<Request>();
     private Request current;
 
     public static Alerter Instance
@@ -75,21 +73,8 @@ public class Alerter : MonoBehaviour
 
     public void Show(string title, string message, Buttons buttons, Action yes, Action no)
     {
-        waiting.Enqueue(new Request { Title = title, Message = message, Buttons = buttons, Yes = yes, No = no });
-        if (current == null)
-        {
-            Next();
-        }
-    }
-
-    private void Next()
-    {
-        current = waiting.Count > 0 ? waiting.Dequeue() : null;
-        window.SetActive(current != null);
-        if (current == null)
-        {
-            return;
-        }
+        current = new Request { Title = title, Message = message, Buttons = buttons, Yes = yes, No = no };
+        window.SetActive(true);
         Debugger.Log("Alerter", current.Title, current.Message);
         titleText.text = current.Title;
         messageText.text = current.Message;
@@ -106,7 +91,8 @@ public class Alerter : MonoBehaviour
         }
         Sound.PlaySe(Sound.SE.Button1);
         Action action = yes ? current.Yes : current.No;
-        Next();
+        current = null;
+        window.SetActive(false);
         if (action != null)
         {
             action();

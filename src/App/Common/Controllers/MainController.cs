@@ -97,6 +97,7 @@ public class MainController : BaseController
     void Awake()
     {
         instance = this;
+        ResetModels();
         ConstLoader = GetComponent<ConstLoader>();
         var asset = Resources.Load<TextAsset>("Settings");
         settings = asset != null ? JsonUtility.FromJson<Settings>(asset.text) : new Settings();
@@ -233,11 +234,16 @@ public class MainController : BaseController
         AuthServer.Instance.Close();
         LobbyServer.Instance.Close();
         DataServer.Instance.Close();
+        ResetModels();
+        SignIn();
+    }
+
+    private static void ResetModels()
+    {
         Player.Instance.Reset();
         AvatarPartInventory.ResetData();
         Game.ResetData();
         Story.ResetData();
-        SignIn();
     }
 
     /// <summary>

@@ -42,9 +42,7 @@ namespace Unlight.Models
 
         private Player()
         {
-            name = PlayerPrefs.GetString(NameKey, string.Empty);
-            password = PlayerPrefs.GetString(PasswordKey, string.Empty);
-            MatchRoomID = -1;
+            Reset();
         }
 
         public int ClientMajorVersion { get { return 1; } }
@@ -156,10 +154,12 @@ namespace Unlight.Models
         public int StoryCharaID { get; set; }
 
         /// <summary>
-        /// モデルを初期状態に戻す (再ログインの前)
+        /// 保存されたアカウントを読み、状態を初期に戻す (起動時と再ログインの前)
         /// </summary>
         public void Reset()
         {
+            name = PlayerPrefs.GetString(NameKey, string.Empty);
+            password = PlayerPrefs.GetString(PasswordKey, string.Empty);
             state = PlayerState.Start;
             Avatar = null;
             ResistrationInfo = null;

@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Unlight.StandIn;
+using UnityEngine;
+using Xunit;
+
+namespace Unlight.Tests
+{
+    /// <summary>The stand-in game server in this process, on free ports.</summary>
+    public sealed class TestServer : IDisposable
+    {
+        public readonly GameServer Server;
+        public readonly List<string> Log = new List<string>();
+
+        public TestServer(string promoCode = null)
+            : this(new ServerOptions { AuthPort = 0, LobbyPort = 0, DataPort = 0, MatchPort = 0, BattlePort = 0, HttpPort = 0, PromoCode = promoCode })
+        {
+        }
+
+        /// <summary>A server on the ports of an earlier one (as when it comes back up).</summary>
+        public TestServer(ServerOptions options)
+        {
+            Server = new GameServer(options);
+            Server.Logged += line => { lock (Log) Log.Add(line); };
+            Server.Start();
+        }
+
+        public bool Logged(string part)
+        {
+            lock (Log) return Log.Any(l => l.Contains(part));
+        }
+
+        public void Dispose() { Server.Stop(); }
+    }
+
+    /// <summary>The game started as the host starts it (scene "Start"), with its own PlayerPrefs and a
+    /// Settings.json pointing at the given server (or at a port where nothing listens).</summary>
+    public sealed class TestClient : IDisposable
+    {
+        readonly string assets;
+        public readonly string PrefsFile;
+        public readonly List<string> Log = new List<string>();
+
+        public TestClient(TestServer server, string prefsFile = null, Action<string> beforeStart = null)
+        {
+            assets = Path.Combine(Path.GetTempPath(), "unlight-assets-" + Guid.NewGuid().ToString("N"));
+            Copy(Path.Combine(AppContext.BaseDirectory, "Assets"), assets);
+            int authPort = server != null ? server.Server.AuthPort : FreePort();
+            string url = server != null ? "http://localhost:" + server.Server.HttpPort + "/" : "http://localhost:" + FreePort() + "/";
+            File.WriteAllText(Path.Combine(assets, "Resources", "Settings.json"),
+                "{\"AuthHost\":\"localhost\",\"AuthPort\":" + authPort + ",\"ServerInfoURL\":\"" + url + "\"}");
+            PrefsFile = prefsFile ?? Path.Combine(assets, "prefs.json");
+            PlayerPrefs.FilePath = PrefsFile;
+            if (beforeStart != null) beforeStart(assets);
+            EngineHost.DataPath = assets;
+            EngineHost.FrameInterval = 0.004f;
+            EngineHost.Logged += OnLog;
+            Time.timeScale = 4f;
+            EngineHost.Start("Start");
+            Until(() => MainController.Instance != null, "the main scene");
+        }
+
+        void OnLog(LogType type, string line) { lock (Log) Log.Add(line); }
+
+        public bool Logged(string part)
+        {
+            lock (Log) return Log.Any(l => l.Contains(part));
+        }
+
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (var f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+            foreach (var d in Directory.GetDirectories(from)) Copy(d, Path.Combine(to, Path.GetFileName(d)));
+        }
+
+        /// <summary>Runs the game until the condition holds; fails the test after the game-time limit.</summary>
+        public void Until(Func<bool> condition, string what, float seconds = 40f)
+        {
+            if (EngineHost.RunUntil(condition, seconds)) return;
+            string tail;
+            lock (Log) tail = string.Join("\n", Log.Skip(Math.Max(0, Log.Count - 25)));
+            Assert.Fail("timed out waiting for " + what + "; the last lines logged:\n" + tail);
+        }
+
+        public void Run(float seconds) { EngineHost.RunFor(seconds); }
+
+        public static T Find<T>() where T : Component { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+        public static bool Active(string name) { return GameObject.Find(name) != null; }
+
+        public void Dispose()
+        {
+            EngineHost.Quit();
+            EngineHost.Logged -= OnLog;
+            try { Directory.Delete(assets, true); } catch (IOException) { }
+        }
+    }
+}
