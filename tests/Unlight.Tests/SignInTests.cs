@@ -110,7 +110,7 @@ namespace Unlight.Tests
                 using (var first = new TestClient(server))
                 {
                     Register(first, "second");
-                    prefs = System.IO.Path.GetTempFileName();
+                    prefs = TestClient.NewPrefsFile();
                     System.IO.File.Copy(first.PrefsFile, prefs, true);
                 }
                 using (var client = new TestClient(server, prefs))

@@ -16,9 +16,15 @@ namespace Unlight.Tests
         public readonly GameServer Server;
         public readonly List<string> Log = new List<string>();
 
-        public TestServer(string promoCode = null)
-            : this(new ServerOptions { AuthPort = 0, LobbyPort = 0, DataPort = 0, MatchPort = 0, BattlePort = 0, HttpPort = 0, PromoCode = promoCode })
+        public TestServer(string promoCode = null, string wwwPath = null)
+            : this(Ports(new ServerOptions { AuthPort = 0, LobbyPort = 0, DataPort = 0, MatchPort = 0, BattlePort = 0, HttpPort = 0, PromoCode = promoCode }, wwwPath))
         {
+        }
+
+        static ServerOptions Ports(ServerOptions o, string wwwPath)
+        {
+            if (wwwPath != null) o.WwwPath = wwwPath;
+            return o;
         }
 
         /// <summary>A server on the ports of an earlier one (as when it comes back up).</summary>
@@ -64,6 +70,14 @@ namespace Unlight.Tests
             Until(() => MainController.Instance != null, "the main scene");
         }
 
+        /// <summary>A PlayerPrefs file in a folder of its own (the asset cache lives beside it).</summary>
+        public static string NewPrefsFile()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "unlight-player-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return Path.Combine(dir, "prefs.json");
+        }
+
         void OnLog(LogType type, string line) { lock (Log) Log.Add(line); }
 
         public bool Logged(string part)
@@ -80,7 +94,7 @@ namespace Unlight.Tests
             return port;
         }
 
-        static void Copy(string from, string to)
+        public static void Copy(string from, string to)
         {
             Directory.CreateDirectory(to);
             foreach (var f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));

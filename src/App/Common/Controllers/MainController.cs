@@ -108,6 +108,15 @@ public class MainController : BaseController
         base.Start();
         ChangeLang();
         ConstLoader.Load();
+        StartCoroutine(Boot());
+    }
+
+    /// <summary>
+    /// アセットをダウンロードしてからタイトルへ進み、サインインする
+    /// </summary>
+    private IEnumerator Boot()
+    {
+        yield return StartCoroutine(GetComponent<AssetBundleDownloader>().AssetsDownLoad(loading));
         SwitchState(SceneState.Title, true);
         SignIn();
     }
