@@ -41,6 +41,7 @@ namespace DG.Tweening
         internal int loops = 1;
         internal LoopType loopType = LoopType.Restart;
         internal Ease ease;
+        internal AnimationCurve curve;
         internal float position;
         internal object target;
         internal TweenCallback onComplete, onUpdate, onStart, onKill;
@@ -145,6 +146,20 @@ namespace DG.Tweening
 
         internal override void Startup() { apply = startup(); }
 
+        /// <summary>Set by the shortcuts whose end value can change.</summary>
+        internal Action<object> setEnd;
+
+        /// <summary>A new end value; the tween starts over (from where the target is now when snapStartValue).</summary>
+        public Tweener ChangeEndValue(object newEndValue, bool snapStartValue)
+        {
+            if (setEnd == null || !active) return this;
+            setEnd(newEndValue);
+            if (started && snapStartValue) apply = startup();
+            position = delay;
+            complete = false;
+            return this;
+        }
+
         internal override void Apply(int loop, float local, float previousInner)
         {
             var o = target as UnityEngine.Object;
@@ -155,7 +170,7 @@ namespace DG.Tweening
             }
             float t = duration <= 0 ? 1f : local / duration;
             if (loopType == LoopType.Yoyo && loop % 2 == 1) t = 1f - t;
-            try { apply(Easing.Evaluate(ease, t)); }
+            try { apply(curve != null ? curve.Evaluate(t) : Easing.Evaluate(ease, t)); }
             catch (Exception e) { Debug.LogWarning("DOTween target error: " + e.Message); }
         }
     }
@@ -391,6 +406,10 @@ namespace DG.Tweening
     public static class TweenSettingsExtensions
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { if (t != null) t.ease = ease; return t; }
+        /// <summary>The overshoot of Back and Elastic eases is kept at its default.</summary>
+        public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween { return t.SetEase(ease); }
+        /// <summary>An ease given by a curve over 0..1.</summary>
+        public static T SetEase<T>(this T t, AnimationCurve curve) where T : Tween { if (t != null) t.curve = curve; return t; }
         public static T SetLoops<T>(this T t, int loops) where T : Tween { if (t != null) t.loops = loops == 0 ? 1 : loops; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { if (t != null) { t.loops = loops == 0 ? 1 : loops; t.loopType = loopType; } return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { if (t != null) t.delay = delay; return t; }
@@ -457,7 +476,14 @@ namespace DG.Tweening
 
         static Tweener V3(Transform t, float d, Func<Vector3> get, Action<Vector3> set, Func<Vector3, Vector3> end)
         {
-            return Make(t, d, () => { Vector3 from = get(); Vector3 to = end(from); return e => set(Vector3.LerpUnclamped(from, to, e)); });
+            Vector3? changed = null;
+            var tw = Make(t, d, () =>
+            {
+                Vector3 from = get();
+                return e => set(Vector3.LerpUnclamped(from, changed ?? end(from), e));
+            });
+            tw.setEnd = v => changed = (Vector3)v;
+            return tw;
         }
 
         public static Tweener DOMove(this Transform t, Vector3 to, float d, bool snapping = false) { return V3(t, d, () => t.position, v => t.position = v, f => to); }
@@ -586,11 +612,6 @@ namespace DG.Tweening
             return Make(target, d, () => { Color from = get(); return e => set(from + (to - from) * e); });
         }
 
-        public static Tweener DOFade(this CanvasGroup g, float to, float d)
-        {
-            return Make(g, d, () => { float from = g.alpha; return e => g.alpha = from + (to - from) * e; });
-        }
-
         public static Tweener DOFade(this UnityEngine.UI.Graphic g, float to, float d) { return Alpha(g, d, () => g.color, c => g.color = c, to); }
         public static Tweener DOFade(this SpriteRenderer r, float to, float d) { return Alpha(r, d, () => r.color, c => r.color = c, to); }
         public static Tweener DOFade(this Material m, float to, float d) { return Alpha(m, d, () => m.color, c => m.color = c, to); }
@@ -601,6 +622,15 @@ namespace DG.Tweening
         /// <summary>Kills the tweens whose target is this component; returns how many.</summary>
         public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target, complete); }
         public static int DOKill(this Material target, bool complete = false) { return DOTween.Kill(target, complete); }
+    }
+
+    /// <summary>The shortcuts of Unity's UI that DOTween keeps apart.</summary>
+    public static class ShortcutExtensions46
+    {
+        public static Tweener DOFade(this CanvasGroup g, float to, float d)
+        {
+            return new Tweener(g, d, () => { float from = g.alpha; return e => g.alpha = from + (to - from) * e; });
+        }
     }
 
     internal static class Easing

@@ -44,6 +44,8 @@ namespace UnityEngine
         Texture2D tex;
         public Texture2D texture { get { return tex ?? (tex = new Texture2D { name = name }); } }
         public Rect rect { get { return new Rect(0, 0, texture.width, texture.height); } }
+        /// <summary>The sprite's box in world units, at 100 pixels a unit around its centre.</summary>
+        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / 100f, rect.height / 100f, 0)); } }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
@@ -75,7 +77,10 @@ namespace UnityEngine
         public float GetFloat(string prop) { object o; return props.TryGetValue(prop, out o) && o is float ? (float)o : 0f; }
     }
 
-    public class Mesh : Object { }
+    public class Mesh : Object
+    {
+        public Vector2[] uv = new Vector2[0];
+    }
 
     public class TextAsset : Object
     {
@@ -226,6 +231,12 @@ namespace UnityEngine
         {
             Vector3 c = transform.position;
             return new Vector3((p.x - c.x) / UnitsPerPixel + Screen.width / 2f, (p.y - c.y) / UnitsPerPixel + Screen.height / 2f, p.z - c.z);
+        }
+
+        public Vector3 WorldToViewportPoint(Vector3 p)
+        {
+            Vector3 s = WorldToScreenPoint(p);
+            return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
         }
 
         public Vector3 ScreenToWorldPoint(Vector3 s)

@@ -113,11 +113,22 @@ namespace UnityEngine.UI
         public TextAnchor alignment;
     }
 
+    public struct ColorBlock
+    {
+        public Color normalColor, highlightedColor, pressedColor, disabledColor;
+        public float colorMultiplier;
+        public static ColorBlock defaultColorBlock
+        {
+            get { return new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.gray, disabledColor = Color.gray, colorMultiplier = 1 }; }
+        }
+    }
+
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
         public Graphic targetGraphic;
-        public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } }
+        public ColorBlock colors = ColorBlock.defaultColorBlock;
+        public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -347,6 +358,7 @@ namespace TMPro
     {
         public string text = "";
         public float fontSize = 36f;
+        public Color32 outlineColor;
         public virtual void SetText(string t) { text = t; }
     }
 

@@ -42,13 +42,15 @@ public class ConstLoader : MonoBehaviour
     /// </summary>
     public void Load()
     {
-        Card.InitData(Read<CardParam>("CardParamSet"));
+        Unlight.Models.Card.InitData(Read<CardParam>("CardParamSet"));
         Power.InitData(Read<PowerParam>("PowerParamSet"));
         Stage.InitData(Read<StageParam>("StageParamSet"));
         Talk.InitData(Read<TalkParam>("TalkParamSet"));
         Item.InitData(Read<ItemParam>("ItemParamSet"));
         Library.InitData(Read<LibraryParam>("LibraryParamSet"));
         Notice.InitData(Read<NoticeParam>("NoticeParamSet"));
+        Achievement.InitData(Read<AchievementParam>("AchievementParamSet"));
+        Unlight.Models.RealMoneyItem.InitData(Read<RealMoneyItemParam>("RealMoneyItemParamSet"));
         AvatarPart.InitData(Read<AvatarPartParam>("AvatarPartParamSet"));
     }
 }

@@ -186,7 +186,7 @@ public class BattlePileSolution : MonoBehaviour {
 
         BattlePilePiece pice = drawPices[avatarIdx];
 
-        Card card = Card.ID(cardID);
+        Unlight.Models.Card card = Unlight.Models.Card.ID(cardID);
 
         if(IsPurchase == false && OddmentHP < Total)
         {

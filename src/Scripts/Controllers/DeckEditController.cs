@@ -335,7 +335,7 @@ public class DeckEditController : BaseController
     public void CompositionResult(int cardId, int cardInvId, int white, int green, int blue, int red, int yellow)
     {
         // 合成結果を受け取った時の挙動
-        Binder.Add(new CardInventory(new CardInventoryParam(cardInvId, Card.ID(cardId))));
+        Binder.Add(new CardInventory(new CardInventoryParam(cardInvId, Unlight.Models.Card.ID(cardId))));
         ChaosiumViewer.SetValues(white, green, blue, red, yellow);
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Unlight.Models;
 using Unlight.Network;
@@ -106,7 +107,10 @@ public class LobbyServer : SessionServer
 
     public void ScCheckAvatarName(bool result) { Logging("ScCheckAvatarName", result); }
     public void ScEquipChangeSucc(int index, string partInvIDs, int deck, int playState) { Logging("ScEquipChangeSucc", index, partInvIDs); }
-    public void ScGetPart(int invID, int partID) { Logging("ScGetPart", invID, partID); }
+    public void ScGetPart(int invID, int partID)
+    {
+        new AvatarPartInventory(new AvatarPartinventoryParam { inventoryID = invID, avatarPart = AvatarPart.ID(partID), used = 0, duration = 0 });
+    }
 
     public void ScDataServerInfo(string address, int portNum)
     {
@@ -114,7 +118,11 @@ public class LobbyServer : SessionServer
         DataServer.Instance.Negotiation();
     }
 
-    public void ScMatchServerInfo(string address, int portNum) { Logging("ScMatchServerInfo", address, portNum); }
+    public void ScMatchServerInfo(string address, int portNum)
+    {
+        MatchServer.Instance.Address = address;
+        MatchServer.Instance.Port = portNum;
+    }
     public void ScCreateDeckOk(int deckId, int lastSortOrder, bool result, string deckName, int nextIdxTwo, int nextIdxThree, int[] cardIds) { Logging("ScCreateDeckOk", deckId); }
     public void ScUpdateDeckOk(int deckId, int lastSortOrder, bool result, int nextIdxTwo, int nextIdxThree, int[] cardIds) { Logging("ScUpdateDeckOk", deckId); }
     public void ScUpdateDeckNameOk(int deckId, string deckName) { Logging("ScUpdateDeckNameOk", deckId); }
@@ -172,13 +180,76 @@ public class LobbyServer : SessionServer
     public void ScUseItemSuccess(int getItemInvId) { Logging("ScUseItemSuccess", getItemInvId); }
     public void ScDecompositionResult(int getGold, int getSilverHero, int getGoldHero, int getSlaveModel, int getSilverHeroFragment, int getGoldHeroFragment, int getCoin) { Logging("ScDecompositionResult"); }
     public void ScCompositionResult(int getGold, int getSilverHero, int getGoldHero, int getSlaveModel, int getSilverHeroFragment, int getGoldHeroFragment, int getCoin) { Logging("ScCompositionResult"); }
-    public void ScUpdateNoticeData(int[] nowNotice, int[] stopNotice, int[] popupWindowSelect, string html) { Logging("ScUpdateNoticeData"); }
-    public void ScUpdateAchievementData(int[] getedIds, int[] getableIds, int[] readedIds, string html) { Logging("ScUpdateAchievementData"); }
+    /// <summary>
+    /// アバターのお知らせ一覧 (スタンドインサーバも同じ並び):
+    /// nowNotice=お知らせの在庫ID、stopNotice=そのお知らせID (マスターデータ)、popupWindowSelect=既読なら1、
+    /// html=有効期限 ("yyyy-MM-dd HH:mm:ss UTC"、無ければ空) を','でつないだもの
+    /// </summary>
+    public void ScUpdateNoticeData(int[] nowNotice, int[] stopNotice, int[] popupWindowSelect, string html)
+    {
+        string[] expires = html.Split(',');
+        var list = new List<NoticeInventory>();
+        for (int i = 0; i < nowNotice.Length; i++)
+        {
+            string expire = i < expires.Length ? expires[i] : string.Empty;
+            list.Add(new NoticeInventory(new NoticeInventoryParam(nowNotice[i], stopNotice[i], popupWindowSelect[i], expire, 0, Notice.ID(stopNotice[i]))));
+        }
+        Player.Instance.SetNotices(list);
+        if (Player.Instance.Avatar != null)
+        {
+            Player.Instance.Avatar.UpdateNotice();
+        }
+    }
+
+    /// <summary>
+    /// アバターの実績 (ミッション) 一覧 (スタンドインサーバも同じ並び):
+    /// getedIds=実績の在庫ID、getableIds=その実績ID (マスターデータ)、readedIds=進捗、
+    /// html=状態 (0:進行中 1:達成済み) を','でつないだもの
+    /// </summary>
+    public void ScUpdateAchievementData(int[] getedIds, int[] getableIds, int[] readedIds, string html)
+    {
+        string[] states = html.Split(',');
+        var list = new List<AchievementInventory>();
+        for (int i = 0; i < getedIds.Length; i++)
+        {
+            int state = i < states.Length && states[i].Length > 0 ? int.Parse(states[i]) : 0;
+            list.Add(new AchievementInventory(new AchievementInventoryParam(getedIds[i], Player.Instance.Avatar == null ? 0 : Player.Instance.Avatar.ID,
+                getableIds[i], state, readedIds[i], string.Empty, Achievement.ID(getableIds[i]))));
+        }
+        Player.Instance.SetAchievements(list);
+    }
     public void ScChangeAvatarPartSucc(int[] attachIds) { Logging("ScChangeAvatarPartSucc"); }
     public void ScDecompositionSurplusCardsConfirm(int getCardCount, int getGold, int getSilverHero, int getSlaveModel, int getCoin) { Logging("ScDecompositionSurplusCardsConfirm"); }
     public void ScDecompositionSurplusCardsResult(bool result, int getCardCount, int getGold, int getSilverHero, int getSlaveModel, int getCoin, int[] cardInvIds) { Logging("ScDecompositionSurplusCardsResult"); }
-    public void ScPromoCodeSuccess() { Logging("ScPromoCodeSuccess"); }
-    public void ScUpdateAchievementProgress(int achievementInvId, int resultCode, int invItemInvId) { Logging("ScUpdateAchievementProgress"); }
+    public void ScPromoCodeSuccess()
+    {
+        if (LobbyController.Instance != null)
+        {
+            LobbyController.Instance.SuccessPromoCodeGet();
+        }
+    }
+
+    /// <summary>
+    /// エラー番号。プロモコードが通らなかった (25) ならロビーがその旨を出す
+    /// </summary>
+    public new void ScErrorNo(int no)
+    {
+        if (no == PromoCodeError && LobbyController.Instance != null)
+        {
+            LobbyController.Instance.FaildePromoCodeGet();
+            return;
+        }
+        base.ScErrorNo(no);
+    }
+
+    private const int PromoCodeError = 25;
+    /// <summary>
+    /// 実績報酬の受け取り結果 (resultCode 0:受け取った それ以外:受け取れなかった)。報酬そのものは個別の通知で届く
+    /// </summary>
+    public void ScUpdateAchievementProgress(int achievementInvId, int resultCode, int invItemInvId)
+    {
+        Logging("ScUpdateAchievementProgress", achievementInvId, resultCode == 0 ? "received" : "refused");
+    }
     public void ScUpdateStoryNum(int libId, int num) { Logging("ScUpdateStoryNum", libId, num); }
     public void ScStoryContent(string title, string text, string chapter) { Logging("ScStoryContent", title); }
 

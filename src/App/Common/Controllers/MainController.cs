@@ -107,16 +107,17 @@ public class MainController : BaseController
     {
         base.Start();
         ChangeLang();
-        ConstLoader.Load();
         StartCoroutine(Boot());
     }
 
     /// <summary>
-    /// アセットをダウンロードしてからタイトルへ進み、サインインする
+    /// アセットをダウンロードし、マスターデータ (お知らせの宝物がアセットの画像を引く) を読んでから
+    /// タイトルへ進み、サインインする
     /// </summary>
     private IEnumerator Boot()
     {
         yield return StartCoroutine(GetComponent<AssetBundleDownloader>().AssetsDownLoad(loading));
+        ConstLoader.Load();
         SwitchState(SceneState.Title, true);
         SignIn();
     }

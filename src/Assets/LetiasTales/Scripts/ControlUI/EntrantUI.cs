@@ -674,7 +674,7 @@ public class EntrantUI : MonoBehaviour
     public void UpdateSherdPointHandler(object sender, System.EventArgs e)
     {
       Debugger.LogRed();
-      AvataInfoUI.UpdateSP(Game.Instance.Entrant(entrantIndex).SherdPoint, useNumberEffect: true);
+      AvataInfoUI.UpdateSP(Game.Instance.Entrant(entrantIndex).SherdPoint, effect: true);
     }
 
     /// <summary>

@@ -169,7 +169,7 @@ public class MatchController : BaseController {
 		int[] result = new int[]{0, 0, 0};
 		for(int i = 0; i < result.Length; i++)
 		{
-			Card[] cards = deck.CharactorSet(i);
+			Unlight.Models.Card[] cards = deck.CharactorSet(i);
 			for(int c = 0; c < cards.Length && result[i] == 0; c++)
 			{
 				if(cards[c].CharactorID != 0){
@@ -185,7 +185,7 @@ public class MatchController : BaseController {
 		string[] result = new string[]{string.Empty, string.Empty, string.Empty};
 		for(int i = 0; i < result.Length; i++)
 		{
-			Card[] cards = deck.CharactorSet(i);
+			Unlight.Models.Card[] cards = deck.CharactorSet(i);
 			for(int c = 0; c < cards.Length && result[i].Length == 0; c++)
 			{
 				if(cards[c].CharactorID != 0){

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Unlight.Models
@@ -153,6 +155,89 @@ namespace Unlight.Models
         /// </summary>
         public int StoryCharaID { get; set; }
 
+        private List<NoticeInventory> notices = new List<NoticeInventory>();
+        private List<AchievementInventory> achievements = new List<AchievementInventory>();
+        private bool inRealMoneyShop;
+
+        /// <summary>
+        /// アバターに届いているお知らせ (宝物つきはプレゼント、無いものはニュース)
+        /// </summary>
+        public void SetNotices(List<NoticeInventory> list)
+        {
+            notices = list;
+        }
+
+        private List<NoticeInventory> Presents
+        {
+            get { return notices.Where(n => n.Notice.NoticeTreasures.Count > 0).ToList(); }
+        }
+
+        private List<NoticeInventory> News
+        {
+            get { return notices.Where(n => n.Notice.NoticeTreasures.Count == 0).ToList(); }
+        }
+
+        public int PresentNoticeCount
+        {
+            get { return Presents.Count; }
+        }
+
+        public NoticeInventory GetPresentNotice(int i)
+        {
+            return Presents[i];
+        }
+
+        public int NewsNoticeCount
+        {
+            get { return News.Count; }
+        }
+
+        public NoticeInventory GetNewsNotice(int i)
+        {
+            return News[i];
+        }
+
+        public void RemoveNotice(NoticeInventory ni)
+        {
+            notices.Remove(ni);
+        }
+
+        /// <summary>
+        /// アバターの実績 (ミッション)
+        /// </summary>
+        public void SetAchievements(List<AchievementInventory> list)
+        {
+            achievements = list;
+        }
+
+        public int AchievementInventoriesCount
+        {
+            get { return achievements.Count; }
+        }
+
+        public AchievementInventory GetMission(int i)
+        {
+            return achievements[i];
+        }
+
+        public void RemoveAchievement(AchievementInventory ai)
+        {
+            achievements.Remove(ai);
+        }
+
+        /// <summary>
+        /// 課金ショップ (暗室) にいる間
+        /// </summary>
+        public void OnRealMoneyShop()
+        {
+            inRealMoneyShop = true;
+        }
+
+        public void OffRealMoneyShop()
+        {
+            inRealMoneyShop = false;
+        }
+
         /// <summary>
         /// 保存されたアカウントを読み、状態を初期に戻す (起動時と再ログインの前)
         /// </summary>
@@ -163,6 +248,8 @@ namespace Unlight.Models
             state = PlayerState.Start;
             Avatar = null;
             ResistrationInfo = null;
+            notices = new List<NoticeInventory>();
+            achievements = new List<AchievementInventory>();
             MatchRoomID = -1;
         }
     }

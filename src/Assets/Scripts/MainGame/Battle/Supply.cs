@@ -54,7 +54,7 @@ public class Supply : MonoBehaviour
         }
     }
 
-    Entrant myEntrantModel
+    Unlight.Models.Entrant myEntrantModel
     {
         get
         {

@@ -150,16 +150,16 @@ namespace Unlight.Models
 		}
 
 
-		public static void InitData(Models.AchievementParam[] data)
+		public static void InitData(AchievementParam[] data)
 		{
 			Debugger.LogBlue ("InitData:", data);
-			foreach (Models.AchievementParam param in data) {
+			foreach (AchievementParam param in data) {
 				UpdateParam (param);
 			}
 		}
 
 
-		public static void UpdateParam(Models.AchievementParam param)
+		public static void UpdateParam(AchievementParam param)
 		{
 			
 			if (!__achievements.ContainsKey (param.id)) {

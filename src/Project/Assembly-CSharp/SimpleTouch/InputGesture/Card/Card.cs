@@ -233,6 +233,7 @@ public class Card : MonoBehaviour, IInputGesture {
     public enum CardHolder
     {
         Table,
+        Stack = Table,
         Supply,
         Hand,
         Drop,

@@ -17,7 +17,7 @@ public class LobbyController : BaseController {
     private OptionManager optMan;
 
     [SerializeField]
-    private AvatarInfo avatarInfo;
+    private View.Lobby.AvatarInfo avatarInfo;
 
     [SerializeField]
     private Figure[] figures;
@@ -94,7 +94,7 @@ public class LobbyController : BaseController {
 
     public void FaildePromoCodeGet()
     {
-        Alerter.Instance.Show(I2.Loc.ScriptLocalization.Get("プロモコードの受取に成功しました"));
+        Alerter.Instance.Show(I2.Loc.ScriptLocalization.Get("プロモコードはすでに消費されたか、存在しません"));
     }
 
 
