@@ -5,7 +5,7 @@ using System.Linq;
 namespace Unlight.StandIn
 {
     /// <summary>Speaks the client's DataCommand.</summary>
-    public sealed class DataServer : SessionServer
+    public sealed partial class DataServer : SessionServer
     {
         static readonly string[] CsNames =
         {
@@ -28,6 +28,7 @@ namespace Unlight.StandIn
         {
             On("CsCreateAvatarSuccess", "", (c, a) => { });
             On("CsRequestAvatarInfo", "", (c, a) => SendAvatarInfo(c));
+            On("CsGetStory", "i:libId i:num b:lang", GetStory);
         }
 
         protected override void OnLogin(Connection c) => SendAvatarInfo(c);

@@ -7,7 +7,7 @@ using System.Security.Cryptography;
 namespace Unlight.StandIn
 {
     /// <summary>Speaks the client's LobbyCommand.</summary>
-    public sealed class LobbyServer : SessionServer
+    public sealed partial class LobbyServer : SessionServer
     {
         static readonly string[] CsNames =
         {
@@ -44,6 +44,7 @@ namespace Unlight.StandIn
             On("CsNewTransitionCode", "s:pass", NewTransitionCode);
             On("CsSetTransitionCode", "s:code", SetTransitionCode);
             On("CsSaveTrasitionCodeOk", "s:code", SaveTransitionCodeOk);
+            RegisterLibrary();
         }
 
         protected override void OnLogin(Connection c)
@@ -54,10 +55,13 @@ namespace Unlight.StandIn
 
         // ---- avatar registration ----
 
-        /// <summary>Three candidates "id,id,..." joined by '|': one random part of each parts_type, ordered by type.</summary>
+        /// <summary>The kinds of part a candidate wears: the body (hair 0, eyes 1, mouth 2, skin 3), tops 10 and bottoms 11.</summary>
+        static readonly int[] CandidateTypes = { 0, 1, 2, 3, 10, 11 };
+
+        /// <summary>Three candidates "id,id,..." joined by '|': one random part of each candidate kind, ordered by type.</summary>
         string Candidates()
         {
-            var byType = Game.MasterData.Records("AvatarPartParamSet")
+            var byType = Game.MasterData.Records("AvatarPartParamSet").Where(p => CandidateTypes.Contains(p.Int("parts_type")))
                 .GroupBy(p => p.Int("parts_type")).OrderBy(g => g.Key).Select(g => g.ToList()).ToList();
             var list = new List<string>();
             for (int i = 0; i < 3; i++)
@@ -116,6 +120,10 @@ namespace Unlight.StandIn
             };
             foreach (int partId in partIds)
                 avatar.Parts.Add(new PartItem { Id = store.NewId("part"), PartId = partId, Used = 1, EndAt = 0 });
+            // a new avatar also owns one of every clothing part (parts_type 10 and up) it does not wear
+            foreach (var p in Game.MasterData.Records("AvatarPartParamSet"))
+                if (p.Int("parts_type") >= 10 && !partIds.Contains(p.Int("id")))
+                    avatar.Parts.Add(new PartItem { Id = store.NewId("part"), PartId = p.Int("id"), Used = 0, EndAt = 0 });
             var deck = new Deck
             {
                 Id = store.NewId("deck"), Name = deckName ?? "", Verified = true,

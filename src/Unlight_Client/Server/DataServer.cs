@@ -136,7 +136,13 @@ public class DataServer : SessionServer
     public void ScResultAvatarsList(string avatarsStatus) { Logging("ScResultAvatarsList"); }
     public void ScUpdateAchievementData(int[] achievementsComplete, int[] achievementsCurrentDuel, int[] achievementsCurrentEventPlay, string achievementData) { Logging("ScUpdateAchievementData"); }
     public void ScUpdateAchievementProgress(int rewardPoint, int displayMark, int getPercent) { Logging("ScUpdateAchievementProgress"); }
-    public void ScStoryContent(int librariesStoryId, string beforeDetail, string returnPath, string afterDetail) { Logging("ScStoryContent", librariesStoryId); }
+    /// <summary>
+    /// ストーリーの本文: librariesStoryId=ストーリーID、beforeDetail=題、returnPath=副題、afterDetail=本文 (スタンドインサーバも同じ)
+    /// </summary>
+    public void ScStoryContent(int librariesStoryId, string beforeDetail, string returnPath, string afterDetail)
+    {
+        Story.UpdateParam(librariesStoryId, beforeDetail, returnPath, afterDetail);
+    }
     public void ScReloginOk() { Logging("ScReloginOk"); }
 
     #endregion

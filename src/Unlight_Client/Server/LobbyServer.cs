@@ -218,7 +218,14 @@ public class LobbyServer : SessionServer
         }
         Player.Instance.SetAchievements(list);
     }
-    public void ScChangeAvatarPartSucc(int[] attachIds) { Logging("ScChangeAvatarPartSucc"); }
+    public void ScChangeAvatarPartSucc(int[] attachIds)
+    {
+        Player.Instance.Avatar.UpdateAvatarPartsInventores(attachIds);
+        if (AvatarClosetController.Instance != null)
+        {
+            AvatarClosetController.Instance.ChangeAvatarPartSucc(attachIds);
+        }
+    }
     public void ScDecompositionSurplusCardsConfirm(int getCardCount, int getGold, int getSilverHero, int getSlaveModel, int getCoin) { Logging("ScDecompositionSurplusCardsConfirm"); }
     public void ScDecompositionSurplusCardsResult(bool result, int getCardCount, int getGold, int getSilverHero, int getSlaveModel, int getCoin, int[] cardInvIds) { Logging("ScDecompositionSurplusCardsResult"); }
     public void ScPromoCodeSuccess()
@@ -250,7 +257,10 @@ public class LobbyServer : SessionServer
     {
         Logging("ScUpdateAchievementProgress", achievementInvId, resultCode == 0 ? "received" : "refused");
     }
-    public void ScUpdateStoryNum(int libId, int num) { Logging("ScUpdateStoryNum", libId, num); }
+    public void ScUpdateStoryNum(int libId, int num)
+    {
+        Player.Instance.Avatar.UpdateCharacterStoryNum(Library.ID(libId).CharactorId, num);
+    }
     public void ScStoryContent(string title, string text, string chapter) { Logging("ScStoryContent", title); }
 
     public void ScUpdateRGem(int gem)
