@@ -45,6 +45,7 @@ namespace Unlight.StandIn
             On("CsSetTransitionCode", "s:code", SetTransitionCode);
             On("CsSaveTrasitionCodeOk", "s:code", SaveTransitionCodeOk);
             RegisterLibrary();
+            RegisterShop();
         }
 
         protected override void OnLogin(Connection c)

@@ -176,7 +176,16 @@ public class LobbyServer : SessionServer
         }
     }
 
-    public void ScGetLotCards(int[] ids) { Logging("ScGetLotCards", ids.Length); }
+    /// <summary>
+    /// くじで引いたカード (カードID)。暗室がパックを開ける
+    /// </summary>
+    public void ScGetLotCards(int[] ids)
+    {
+        if (DarkroomController.Instance != null)
+        {
+            DarkroomController.Instance.OnPackOpenButton(Array.ConvertAll(ids, Unlight.Models.Card.ID));
+        }
+    }
     public void ScUseItemSuccess(int getItemInvId) { Logging("ScUseItemSuccess", getItemInvId); }
     public void ScDecompositionResult(int getGold, int getSilverHero, int getGoldHero, int getSlaveModel, int getSilverHeroFragment, int getGoldHeroFragment, int getCoin) { Logging("ScDecompositionResult"); }
     public void ScCompositionResult(int getGold, int getSilverHero, int getGoldHero, int getSlaveModel, int getSilverHeroFragment, int getGoldHeroFragment, int getCoin) { Logging("ScCompositionResult"); }

@@ -107,10 +107,34 @@ namespace Unlight.Tests
             if (EngineHost.RunUntil(condition, seconds)) return;
             string tail;
             lock (Log) tail = string.Join("\n", Log.Skip(Math.Max(0, Log.Count - 25)));
-            Assert.Fail("timed out waiting for " + what + "; the last lines logged:\n" + tail);
+            string errors = string.Join("\n", EngineHost.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace));
+            Assert.Fail("timed out waiting for " + what + "; the last lines logged:\n" + tail + "\nexceptions:\n" + errors);
         }
 
         public void Run(float seconds) { EngineHost.RunFor(seconds); }
+
+        /// <summary>As a new player: signed up, the Register scene, candidate 2, a name, OK; ends with the avatar made.</summary>
+        public void RegisterAvatar(string name)
+        {
+            Until(() => Unlight.Models.Player.Instance.GetState() == Unlight.Models.PlayerState.AvatarRegister, "the sign-up");
+            MainController.Instance.SwitchState(MainController.SceneState.Register);
+            Until(() => Find<RegisterController>() != null, "the register scene");
+            Run(1f);
+            var register = Find<RegisterController>();
+            register.SelectAvatar(1);
+            EngineHost.TypeInto(GameObject.Find("Register/InputNameField"), name);
+            register.OKAvatarName();
+            Until(() => Unlight.Models.Player.Instance.GetState() == Unlight.Models.PlayerState.AvatarReady, "the avatar");
+        }
+
+        /// <summary>Switches scenes as a GoTo button does and waits for the scene's controller.</summary>
+        public T Open<T>(MainController.SceneState state) where T : Component
+        {
+            MainController.Instance.SwitchState(state);
+            Until(() => Find<T>() != null && MainController.Instance.State == state, "the scene " + state);
+            Run(1f);
+            return Find<T>();
+        }
 
         public static T Find<T>() where T : Component { return UnityEngine.Object.FindObjectOfType<T>(); }
 
