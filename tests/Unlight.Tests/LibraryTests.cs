@@ -13,7 +13,7 @@ namespace Unlight.Tests
         static CharaStoryController OpenStories(TestClient client, int window)
         {
             client.Open<CharaLibraryController>(MainController.SceneState.CharaLibrary);
-            client.Until(() => EngineHost.ActiveComponents("CharaWindow").Count() == 3, "the character windows");
+            client.Until(() => EngineHost.ActiveComponents("CharaWindow").Count() == 3, "the character windows (" + EngineHost.ActiveComponents("CharaWindow").Count() + ")");
             ((CharaWindow)EngineHost.ActiveComponents("CharaWindow").ElementAt(window)).GoToCharaStory();
             client.Until(() => TestClient.Find<CharaStoryController>() != null, "the story page");
             client.Run(1f);

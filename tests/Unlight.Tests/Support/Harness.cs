@@ -108,12 +108,13 @@ namespace Unlight.Tests
             string tail;
             lock (Log) tail = string.Join("\n", Log.Skip(Math.Max(0, Log.Count - 25)));
             string errors = string.Join("\n", EngineHost.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace));
-            Assert.Fail("timed out waiting for " + what + "; the last lines logged:\n" + tail + "\nexceptions:\n" + errors);
+            string roots = string.Join(",", EngineHost.Roots.Select(r => r.name + (r.activeInHierarchy ? "" : "(off)")));
+            Assert.Fail("timed out waiting for " + what + " (scene objects: " + roots + "); the last lines logged:\n" + tail + "\nexceptions:\n" + errors);
         }
 
         public void Run(float seconds) { EngineHost.RunFor(seconds); }
 
-        /// <summary>As a new player: signed up, the Register scene, candidate 2, a name, OK; ends with the avatar made.</summary>
+        /// <summary>As a new player: signed up, the Register scene, candidate 2, a name, OK; ends in the lobby with the avatar made.</summary>
         public void RegisterAvatar(string name)
         {
             Until(() => Unlight.Models.Player.Instance.GetState() == Unlight.Models.PlayerState.AvatarRegister, "the sign-up");
@@ -125,6 +126,8 @@ namespace Unlight.Tests
             EngineHost.TypeInto(GameObject.Find("Register/InputNameField"), name);
             register.OKAvatarName();
             Until(() => Unlight.Models.Player.Instance.GetState() == Unlight.Models.PlayerState.AvatarReady, "the avatar");
+            Until(() => MainController.Instance.State == MainController.SceneState.Lobby, "the lobby");
+            Run(1f);
         }
 
         /// <summary>Switches scenes as a GoTo button does and waits for the scene's controller.</summary>
