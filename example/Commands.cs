@@ -54,7 +54,8 @@ namespace Unlight.Example
             else EngineHost.PointerUp(x, y);
         }
 
-        /// <summary>Type[#n].Method: the n-th active component of that type, as a button wired to it calls it.</summary>
+        /// <summary>Type[#n].Method: the n-th active component of that type (an inactive one when none is active),
+        /// as a button wired to it calls it.</summary>
         void Press(string target, string[] args)
         {
             int dot = target.LastIndexOf('.');
@@ -63,6 +64,9 @@ namespace Unlight.Example
             int hash = typePart.IndexOf('#');
             if (hash >= 0) { n = int.Parse(typePart.Substring(hash + 1)); typePart = typePart.Substring(0, hash); }
             var all = EngineHost.ActiveComponents(typePart).ToList();
+            if (all.Count == 0) // a button may call a closed panel's method (one that opens it)
+                all = EngineHost.Roots.SelectMany(r => r.GetComponentsInChildren<Component>(true))
+                    .Where(c => { for (var t = c.GetType(); t != null; t = t.BaseType) if (t.Name == typePart) return true; return false; }).ToList();
             if (n >= all.Count) { output.WriteLine("? no active " + typePart + "#" + n); return; }
             var comp = all[n];
             var m = comp.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)

@@ -1,6 +1,6 @@
 // The host of the game: starts Unity's stand-in loop at the scene "Start" and takes typed commands,
 // one a line, as a person would click through the game. No game logic lives here.
-//   press Type[#n].Method [args]   call a method of the n-th active component of that type (a button)
+//   press Type[#n].Method [args]   call a method of the n-th active component of that type (a button; an inactive one if none is active)
 //   type NAME TEXT                 type TEXT into the input field on the object NAME
 //   pointer down|move|up X Y       pointer input;  key NAME: a key press
 //   wait SECONDS                   run the game for that long;  speed N: Time.timeScale

@@ -112,7 +112,12 @@ namespace UnityEngine.SceneManagement
             var rec = new SceneRecord { name = name, loaded = true };
             scenes.Add(rec);
             if (active == null || mode == LoadSceneMode.Single) active = rec;
-            SceneFiles.Build(file.Where(o => o.prefab == null).ToList(), false, new Scene(rec));
+            var templates = new HashSet<string>(); // prefab objects and their children are not scene objects
+            var objects = new List<ObjectSpec>();
+            foreach (var o in file)
+                if (o.prefab != null || (o.parent != null && templates.Contains(o.parent))) templates.Add(o.name);
+                else objects.Add(o);
+            SceneFiles.Build(objects, false, new Scene(rec));
         }
 
         internal static void Reset()
@@ -405,9 +410,13 @@ namespace UnityEngine
             p.SetValue(target, Convert(value, p.PropertyType, byName));
         }
 
-        /// <summary>A persistent listener "Object/Type.Method": that method of the object's component.</summary>
+        /// <summary>A persistent listener "Object/Type.Method": that method of the object's component;
+        /// "Object/Type.Method(text)" calls it with that static argument (a string, number or bool parameter).</summary>
         static void AddCall(Events.UnityEventBase ev, string call, Dictionary<string, GameObject> byName)
         {
+            string arg = null;
+            int open = call.IndexOf('(');
+            if (open > 0 && call.EndsWith(")")) { arg = call.Substring(open + 1, call.Length - open - 2); call = call.Substring(0, open); }
             int slash = call.LastIndexOf('/'), dot = call.LastIndexOf('.');
             string objName = call.Substring(0, slash), typeName = call.Substring(slash + 1, dot - slash - 1), method = call.Substring(dot + 1);
             GameObject g;
@@ -418,7 +427,9 @@ namespace UnityEngine
             var m = comp.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Where(x => x.Name == method && x.GetParameters().Length <= 1).OrderByDescending(x => x.GetParameters().Length).FirstOrDefault();
             if (m == null) throw new ArgumentException(typeName + " has no method " + method);
-            ev.AddPersistent(comp, m);
+            object value = arg == null || m.GetParameters().Length == 0 ? null
+                : System.Convert.ChangeType(arg, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+            ev.AddPersistent(comp, m, value);
         }
 
         static IEnumerable<string> NameChain(Type t)
@@ -454,6 +465,7 @@ namespace UnityEngine
                 string name = v.GetString();
                 GameObject g;
                 if (byName == null || !byName.TryGetValue(name, out g)) g = GameObject.Find(name);
+                if (g == null && SceneFiles.Prefab(name) != null) return Resources.Load(name, t); // a prefab, by its Resources path
                 if (g == null) throw new ArgumentException("No object " + name + " for a reference");
                 return t == typeof(GameObject) ? (object)g : g.GetComponent(t);
             }

@@ -21,17 +21,24 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() { calls.Clear(); }
         public int GetListenerCount() { return calls.Count; }
 
-        internal void AddPersistent(object target, System.Reflection.MethodInfo method)
+        /// <summary>The static argument of each persistent listener (null: it takes the event's).</summary>
+        internal List<object> persistentArgs = new List<object>();
+
+        internal void AddPersistent(object target, System.Reflection.MethodInfo method, object arg = null)
         {
             persistent.Add(new KeyValuePair<object, System.Reflection.MethodInfo>(target, method));
+            persistentArgs.Add(arg);
         }
 
         protected void InvokePersistent(object[] args)
         {
-            foreach (var p in persistent.ToArray())
+            var all = persistent.ToArray();
+            for (int i = 0; i < all.Length; i++)
             {
+                var p = all[i];
                 var ps = p.Value.GetParameters();
-                try { p.Value.Invoke(p.Key, ps.Length == 0 ? null : args); }
+                object arg = i < persistentArgs.Count ? persistentArgs[i] : null;
+                try { p.Value.Invoke(p.Key, ps.Length == 0 ? null : arg != null ? new[] { arg } : args); }
                 catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
             }
         }
