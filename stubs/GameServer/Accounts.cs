@@ -28,8 +28,24 @@ namespace Unlight.StandIn
         public List<Deck> Decks = new List<Deck>();
         public List<CardItem> Cards = new List<CardItem>();
         public List<CharaLevel> Charas = new List<CharaLevel>();
+        public List<NoticeItem> Notices = new List<NoticeItem>();
+        public List<AchievementItem> Achievements = new List<AchievementItem>();
+        /// <summary>The promotion codes this avatar has used.</summary>
+        public List<string> PromoCodes = new List<string>();
 
         public CardItem Card(int invId) => Cards.Find(c => c.Id == invId);
+    }
+
+    /// <summary>A notice of NoticeParamSet sent to the avatar; Readed is 1 once read (a present is gone once received).</summary>
+    public class NoticeItem
+    {
+        public int Id, NoticeId, Readed;
+    }
+
+    /// <summary>An achievement of AchievementParamSet: State 0 under way, 1 finished, 2 reward paid.</summary>
+    public class AchievementItem
+    {
+        public int Id, AchievementId, Progress, State;
     }
 
     /// <summary>An avatar part in the inventory: Used is 1 when equipped; EndAt 0 means it never runs out.</summary>
@@ -73,7 +89,7 @@ namespace Unlight.StandIn
 
         public List<Account> List = new List<Account>();
         public List<TransitionCode> Codes = new List<TransitionCode>();
-        /// <summary>The last id given per kind ("uid", "avatar", "part", "card", "deck").</summary>
+        /// <summary>The last id given per kind ("uid", "avatar", "part", "card", "deck", "notice", "achievement").</summary>
         public Dictionary<string, int> Counters = new Dictionary<string, int>();
 
         [JsonIgnore] public string File;

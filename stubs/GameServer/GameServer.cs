@@ -18,7 +18,7 @@ namespace Unlight.StandIn
         public int HttpPort { get; set; } = 12080;
         /// <summary>A JSON file that keeps the accounts across restarts; null keeps them in memory only.</summary>
         public string AccountsFile { get; set; }
-        /// <summary>The promotion code the lobby accepts (for later work).</summary>
+        /// <summary>The promotion code the lobby accepts (once per avatar); null accepts none.</summary>
         public string PromoCode { get; set; }
         public string MasterDataPath { get; set; } = Beside("MasterData");
         public string WwwPath { get; set; } = Beside("www");

@@ -1,4 +1,4 @@
-// Part of the stand-in for the game's servers: the lobby server (avatar registration, transition codes; more handlers come with later work).
+// Part of the stand-in for the game's servers: the lobby server (avatar registration, transition codes, notices, achievements, promo codes; more handlers come with later work).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,12 +44,16 @@ namespace Unlight.StandIn
             On("CsNewTransitionCode", "s:pass", NewTransitionCode);
             On("CsSetTransitionCode", "s:code", SetTransitionCode);
             On("CsSaveTrasitionCodeOk", "s:code", SaveTransitionCodeOk);
+            On("CsReadNotice", "i:invId i:selectIndex", ReadNotice);
+            On("CsRecieveAchievementReward", "i:invId", ReceiveAchievementReward);
+            On("CsSendPromoCode", "s:code", SendPromoCode);
         }
 
         protected override void OnLogin(Connection c)
         {
             Send(c, Sc("ScDataServerInfo").String(Game.Host).Int(Game.DataPort));
             if (c.Account.Avatar == null) SendRegistrationInfo(c);
+            else SendNoticesAndAchievements(c);
         }
 
         // ---- avatar registration ----
@@ -92,6 +96,8 @@ namespace Unlight.StandIn
             Game.Accounts.Save();
             Log("avatar " + c.Account.Avatar.Id + " created: " + name);
             Send(c, Sc("ScCreateAvatarSuccess").Bool(true));
+            GiveNoticesAndAchievements(c.Account.Avatar);
+            SendNoticesAndAchievements(c);
         }
 
         /// <summary>"1,2,3" as ids; null when an entry is not a number.</summary>
@@ -175,6 +181,142 @@ namespace Unlight.StandIn
             Game.Accounts.Codes.Remove(entry);
             Game.Accounts.Save();
             Log("transition code " + entry.Code + " used up");
+        }
+
+        // ---- notices, achievements, promo codes ----
+
+        /// <summary>ScErrorNo code for a promotion code that is unknown or already used.</summary>
+        public const int ErrorPromoCode = 25;
+
+        /// <summary>A new avatar gets every notice of the master data and every achievement, at its default progress.</summary>
+        void GiveNoticesAndAchievements(Avatar av)
+        {
+            var store = Game.Accounts;
+            foreach (var n in Game.MasterData.Records("NoticeParamSet"))
+                av.Notices.Add(new NoticeItem { Id = store.NewId("notice"), NoticeId = n.Int("id") });
+            foreach (var r in Game.MasterData.Records("AchievementParamSet"))
+            {
+                int progress = r.Int("progressDefalt");
+                av.Achievements.Add(new AchievementItem
+                {
+                    Id = store.NewId("achievement"), AchievementId = r.Int("id"), Progress = progress,
+                    State = progress >= r.Int("progress") ? 1 : 0,
+                });
+            }
+            store.Save();
+        }
+
+        /// <summary>ScUpdateNoticeData: inventory ids, notice ids, readed (1 read), then the expiry dates joined by ','
+        /// ("yyyy-MM-dd HH:mm:ss UTC" or empty). ScUpdateAchievementData: inventory ids, achievement ids, progress,
+        /// then the states joined by ',' (0 under way, 1 finished); paid ones are not sent.</summary>
+        void SendNoticesAndAchievements(Connection c)
+        {
+            var av = c.Account.Avatar;
+            Send(c, Sc("ScUpdateNoticeData")
+                .Ints(av.Notices.Select(n => n.Id).ToList())
+                .Ints(av.Notices.Select(n => n.NoticeId).ToList())
+                .Ints(av.Notices.Select(n => n.Readed).ToList())
+                .String(string.Join(",", av.Notices.Select(n => Game.MasterData.ById("NoticeParamSet", n.NoticeId)?.Str("expire_date") ?? ""))));
+            var open = av.Achievements.Where(x => x.State < 2).ToList();
+            Send(c, Sc("ScUpdateAchievementData")
+                .Ints(open.Select(x => x.Id).ToList())
+                .Ints(open.Select(x => x.AchievementId).ToList())
+                .Ints(open.Select(x => x.Progress).ToList())
+                .String(string.Join(",", open.Select(x => x.State))));
+        }
+
+        /// <summary>Reading a present gives its treasures and removes it; reading news marks it read.</summary>
+        void ReadNotice(Connection c, Args a)
+        {
+            var av = c.Account.Avatar;
+            var item = av?.Notices.Find(n => n.Id == a.Int("invId"));
+            if (item == null)
+            {
+                Log("no notice " + a.Int("invId"));
+                return;
+            }
+            var treasures = Treasures(Game.MasterData.ById("NoticeParamSet", item.NoticeId)?.Str("args"));
+            if (treasures.Count == 0) item.Readed = 1;
+            else av.Notices.Remove(item);
+            foreach (var t in treasures) Grant(c, av, t);
+            Game.Accounts.Save();
+        }
+
+        /// <summary>Pays a finished achievement's treasures once; anything else is refused (result code 1).</summary>
+        void ReceiveAchievementReward(Connection c, Args a)
+        {
+            int id = a.Int("invId");
+            var av = c.Account.Avatar;
+            var item = av?.Achievements.Find(x => x.Id == id);
+            if (item == null || item.State != 1)
+            {
+                Send(c, Sc("ScUpdateAchievementProgress").Int(id).Byte(1).Int(0));
+                return;
+            }
+            item.State = 2;
+            Send(c, Sc("ScUpdateAchievementProgress").Int(id).Byte(0).Int(0));
+            foreach (var t in Treasures(Game.MasterData.ById("AchievementParamSet", item.AchievementId)?.Str("treasure"))) Grant(c, av, t);
+            Game.Accounts.Save();
+        }
+
+        /// <summary>The code of --promo, once per avatar.</summary>
+        void SendPromoCode(Connection c, Args a)
+        {
+            string promo = Game.Options.PromoCode;
+            var av = c.Account.Avatar;
+            if (av == null || string.IsNullOrEmpty(promo) || a.Str("code") != promo || av.PromoCodes.Contains(promo))
+            {
+                Send(c, Sc("ScErrorNo").Int(ErrorPromoCode));
+                return;
+            }
+            av.PromoCodes.Add(promo);
+            Game.Accounts.Save();
+            Send(c, Sc("ScPromoCodeSuccess"));
+        }
+
+        /// <summary>"tgType+id+num|..." as in the client's Notice and Achievement.</summary>
+        static List<int[]> Treasures(string code)
+        {
+            var list = new List<int[]>();
+            foreach (var part in (code ?? "").Split('|'))
+            {
+                var f = part.Split('+');
+                if (f.Length >= 3 && int.TryParse(f[0], out int type) && int.TryParse(f[1], out int id) && int.TryParse(f[2], out int num))
+                    list.Add(new[] { type, id, num });
+            }
+            return list;
+        }
+
+        /// <summary>A treasure to the avatar: 4 gems, 1 cards, 3 avatar parts (other kinds are not served).</summary>
+        void Grant(Connection c, Avatar av, int[] t)
+        {
+            var store = Game.Accounts;
+            switch (t[0])
+            {
+                case 4:
+                    av.Gems += t[2];
+                    Send(c, Sc("ScUpdateGem").Int(av.Gems));
+                    break;
+                case 1:
+                    for (int i = 0; i < t[2]; i++)
+                    {
+                        var card = new CardItem { Id = store.NewId("card"), CardId = t[1] };
+                        av.Cards.Add(card);
+                        Send(c, Sc("ScGetCard").Int(card.Id).Int(card.CardId));
+                    }
+                    break;
+                case 3:
+                    for (int i = 0; i < t[2]; i++)
+                    {
+                        var part = new PartItem { Id = store.NewId("part"), PartId = t[1], Used = 0, EndAt = 0 };
+                        av.Parts.Add(part);
+                        Send(c, Sc("ScGetPart").Int(part.Id).Int(part.PartId));
+                    }
+                    break;
+                default:
+                    Log("treasure type " + t[0] + " not served");
+                    break;
+            }
         }
     }
 }
