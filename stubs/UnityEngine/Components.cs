@@ -128,7 +128,10 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        public Mesh mesh;
+        Mesh shared;
+
+        /// <summary>A filter without a mesh is given a new one, as in Unity.</summary>
+        public Mesh mesh { get { return shared ?? (shared = new Mesh()); } set { shared = value; } }
     }
 
     public class AudioSource : Behaviour
