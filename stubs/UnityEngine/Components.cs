@@ -128,7 +128,9 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        public Mesh mesh;
+        Mesh assigned;
+        /// <summary>As in Unity, a new mesh is made when none is assigned.</summary>
+        public Mesh mesh { get { return assigned ?? (assigned = new Mesh()); } set { assigned = value; } }
     }
 
     public class AudioSource : Behaviour

@@ -112,7 +112,9 @@ namespace UnityEngine.SceneManagement
             var rec = new SceneRecord { name = name, loaded = true };
             scenes.Add(rec);
             if (active == null || mode == LoadSceneMode.Single) active = rec;
-            SceneFiles.Build(file.Where(o => o.prefab == null).ToList(), false, new Scene(rec));
+            var templates = new HashSet<string>(file.Where(o => o.prefab != null).Select(o => o.name));
+            foreach (var o in file) if (o.parent != null && templates.Contains(o.parent)) templates.Add(o.name);
+            SceneFiles.Build(file.Where(o => !templates.Contains(o.name)).ToList(), false, new Scene(rec));
         }
 
         internal static void Reset()

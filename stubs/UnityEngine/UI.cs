@@ -1,6 +1,6 @@
 // Stand-in for Unity's UI (UnityEngine.UI), its events (UnityEngine.Events) and TextMesh Pro (TMPro):
 // components that hold their state (text, colour, sprite, fill, interactable, isOn, value...) and
-// events that can be invoked. Nothing is drawn.
+// events that can be invoked; a vertical layout group places its children. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -330,6 +330,26 @@ namespace UnityEngine.UI
         public Vector2 cellSize = new Vector2(100, 100);
         public Vector2 spacing;
         public int constraintCount = 2;
+    }
+
+    /// <summary>Lays its active children out top to bottom from the top of its rect (their heights plus spacing),
+    /// centred, after each frame's Updates.</summary>
+    public class VerticalLayoutGroup : LayoutGroup
+    {
+        public float spacing;
+
+        void LateUpdate()
+        {
+            var rt = (RectTransform)transform;
+            float y = rt.rect.yMax;
+            foreach (Transform c in transform)
+            {
+                if (!c.gameObject.activeSelf) continue;
+                var child = (RectTransform)c;
+                child.localPosition = new Vector3(rt.rect.center.x, y - child.sizeDelta.y * (1 - child.pivot.y), child.localPosition.z);
+                y -= child.sizeDelta.y + spacing;
+            }
+        }
     }
 
     public class LayoutElement : UIBehaviour
