@@ -7,7 +7,7 @@ using System.Security.Cryptography;
 namespace Unlight.StandIn
 {
     /// <summary>Speaks the client's LobbyCommand.</summary>
-    public sealed class LobbyServer : SessionServer
+    public sealed partial class LobbyServer : SessionServer
     {
         static readonly string[] CsNames =
         {
@@ -35,6 +35,8 @@ namespace Unlight.StandIn
 
         /// <summary>ScErrorNo code for a wrong password.</summary>
         public const int ErrorWrongPassword = 13;
+        /// <summary>The chaosium of each colour a new avatar starts with (enough to compose a few cards).</summary>
+        public const int StarterChaosium = 20;
         const string CodeChars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
 
         public LobbyServer(GameServer game) : base(game, "lobby", CsNames, ScNames)
@@ -44,6 +46,7 @@ namespace Unlight.StandIn
             On("CsNewTransitionCode", "s:pass", NewTransitionCode);
             On("CsSetTransitionCode", "s:code", SetTransitionCode);
             On("CsSaveTrasitionCodeOk", "s:code", SaveTransitionCodeOk);
+            RegisterDeckHandlers();
         }
 
         protected override void OnLogin(Connection c)
@@ -114,6 +117,7 @@ namespace Unlight.StandIn
                 Id = store.NewId("avatar"), Name = name, Gems = 100, RGems = 10, Exp = 0, Level = 1,
                 Energy = 5, EnergyMax = 5, RecoveryInterval = 0, RemainTime = 0, DeckInvMax = 9,
             };
+            for (int i = 0; i < 5; i++) avatar.Chaosium[i] = StarterChaosium;
             foreach (int partId in partIds)
                 avatar.Parts.Add(new PartItem { Id = store.NewId("part"), PartId = partId, Used = 1, EndAt = 0 });
             var deck = new Deck
