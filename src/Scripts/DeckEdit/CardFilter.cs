@@ -75,10 +75,10 @@ public class CardFilter
     }
 
     /// <summary>
-    /// デッキ編集では、一枚も持っていないカードを除く
+    /// デッキ編集では、一枚も持っていないカードを除く (全てデッキに入っているカードは残す)
     /// </summary>
     public List<KeyValuePair<int, List<CardInventory>>> EditModeFiltering(List<KeyValuePair<int, List<CardInventory>>> cards)
     {
-        return cards.Where(kv => kv.Value.Count > 0).ToList();
+        return cards.Where(kv => CardInventory.GetCardCount(kv.Key) > 0).ToList();
     }
 }

@@ -65,81 +65,66 @@ public class DeckBuilder : MonoBehaviour
     }
 
     /// <summary>
-    /// カードを入れる区切り (入れられなければ-1)。挿入位置が決まっていればその区切り、なければキャラクターの区切りか空きの区切り
+    /// カードを入れる区切り (入れられなければ-1)。挿入位置が決まっていればその位置に接する区切り、
+    /// なければキャラクターの区切りか空きの区切り。区切りは8枚まで、別のキャラクターのカードとは混ぜない
     /// </summary>
-    private int TargetSegment(Unlight.Models.Card card, CardInventory moving)
+    private int TargetSegment(Unlight.Models.Card card)
     {
         int chara = card.CharactorID;
         List<int> candidates = new List<int>();
-        if (insertIndex >= 0)
+        for (int i = 0; i < 3; i++)
         {
-            candidates.Add(SegmentAt(insertIndex));
+            bool at = insertIndex >= 0 && param.GetSegmentIdx(i) <= insertIndex && insertIndex <= param.GetSegmentIdx(i + 1);
+            if (at || (insertIndex < 0 && chara != 0 && param.GetSegmentCharID(i) == chara)) candidates.Add(i);
         }
-        else
+        for (int i = 0; insertIndex < 0 && i < 3; i++)
         {
-            for (int i = 0; i < 3; i++)
-            {
-                if (chara != 0 && param.GetSegmentCharID(i) == chara) candidates.Add(i);
-            }
-            for (int i = 0; i < 3; i++)
-            {
-                if (!candidates.Contains(i)) candidates.Add(i);
-            }
+            if (!candidates.Contains(i)) candidates.Add(i);
         }
         foreach (int i in candidates)
         {
-            var seg = param.SegmentDeckSet[i].Where(ci => ci != moving).ToList();
-            int segChara = seg.Select(ci => ci.Card.CharactorID).FirstOrDefault(id => id != 0);
-            if (seg.Count >= SegmentMax) continue;
+            int segChara = param.GetSegmentCharID(i);
+            if (param.SegmentDeckSet[i].Count >= SegmentMax) continue;
             if (chara != 0 && segChara != 0 && segChara != chara) continue;
+            if (chara != 0 && segChara == 0 && param.IsContainsCharaID(chara)) continue;
             return i;
         }
         return -1;
     }
 
-    private int SegmentAt(int position)
-    {
-        if (position <= param.SegmentDeckSet[0].Count) return 0;
-        if (position <= param.SegmentDeckSet[0].Count + param.SegmentDeckSet[1].Count) return 1;
-        return 2;
-    }
-
     public bool IsInsertOK(int cardId)
     {
-        return param.DeckCardCount < SegmentMax * 3 && TargetSegment(Unlight.Models.Card.ID(cardId), null) >= 0;
+        return param.DeckCardCount < SegmentMax * 3 && TargetSegment(Unlight.Models.Card.ID(cardId)) >= 0;
     }
 
     /// <summary>
-    /// カードを入れる (既にデッキにあるカードなら挿入位置へ動かす)
+    /// カードを入れる。既にデッキにあるカードなら、いったん外してから挿入位置へ動かす (挿入位置は外した後の並びで数える)
     /// </summary>
     public void Insert(CardInventory ci)
     {
-        int segment = TargetSegment(ci.Card, ci);
+        int from = -1, fromAt = -1;
+        for (int i = 0; i < 3 && from < 0; i++)
+        {
+            fromAt = param.SegmentDeckSet[i].IndexOf(ci);
+            if (fromAt >= 0) from = i;
+        }
+        if (from >= 0)
+        {
+            param.SegmentDeckSet[from].RemoveAt(fromAt);
+        }
+        int segment = TargetSegment(ci.Card);
         if (segment < 0)
         {
-            UpdateTiles();
-            return;
+            if (from >= 0) param.SegmentDeckSet[from].Insert(fromAt, ci);
         }
-        int position = -1;
-        if (insertIndex >= 0)
+        else
         {
-            int start = segment == 0 ? 0 : param.GetSegmentIdx(segment);
-            position = insertIndex - start;
+            var target = param.SegmentDeckSet[segment];
+            int position = insertIndex >= 0 ? insertIndex - param.GetSegmentIdx(segment) : target.Count;
+            target.Insert(Mathf.Clamp(position, 0, target.Count), ci);
+            Sound.PlaySe(Sound.SE.CardDealShort1);
         }
-        foreach (var seg in param.SegmentDeckSet)
-        {
-            int at = seg.IndexOf(ci);
-            if (at >= 0)
-            {
-                if (seg == param.SegmentDeckSet[segment] && position > at) position--;
-                seg.RemoveAt(at);
-            }
-        }
-        var target = param.SegmentDeckSet[segment];
-        if (position < 0 || position > target.Count) position = target.Count;
-        target.Insert(position, ci);
         insertIndex = -1;
-        Sound.PlaySe(Sound.SE.CardDealShort1);
         UpdateTiles();
     }
 

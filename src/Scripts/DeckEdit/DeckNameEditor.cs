@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// デッキ名の編集。編集を終えたら名前の変更をデッキ編集に伝える
+/// デッキ名の編集。編集を終えたら名前の変更をデッキ編集に伝える (サーバに断られたら前の名前に戻す)
 /// </summary>
 public class DeckNameEditor : MonoBehaviour
 {
@@ -10,13 +10,14 @@ public class DeckNameEditor : MonoBehaviour
     private InputField nameField;
 
     /// <summary>
-    /// 確定している名前 (サーバに断られたらこれに戻す)
+    /// 最後に送った名前と、その前の名前 (断られたらこちらに戻す)
     /// </summary>
-    private string confirmedName = string.Empty;
+    private string sentName = string.Empty;
+    private string previousName = string.Empty;
 
     public void SetDeckName(string name)
     {
-        confirmedName = name;
+        sentName = previousName = name;
         nameField.text = name;
     }
 
@@ -27,26 +28,26 @@ public class DeckNameEditor : MonoBehaviour
 
     public void RevertName()
     {
-        nameField.text = confirmedName;
+        sentName = previousName;
+        nameField.text = previousName;
     }
 
     /// <summary>
-    /// 入力を終えた (入力欄の編集終了イベントから)
+    /// 入力を終えた (入力欄の編集終了イベントから)。空の名前は元に戻す
     /// </summary>
     public void EndEdit(string name)
     {
-        if (name == confirmedName)
-        {
-            return;
-        }
         if (name.Length == 0)
         {
-            RevertName();
+            nameField.text = sentName;
             return;
         }
-        string before = confirmedName;
-        confirmedName = name;
+        if (name == sentName)
+        {
+            return;
+        }
+        previousName = sentName;
+        sentName = name;
         DeckEditController.Instance.UpdateDeckName(name);
-        Debugger.Log("DeckName", before, "->", name);
     }
 }

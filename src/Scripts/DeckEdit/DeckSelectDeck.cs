@@ -10,7 +10,7 @@ public class DeckSelectDeck : MonoBehaviour
     [SerializeField]
     private Text deckName;
     [SerializeField]
-    private Image[] charaImages = new Image[3];
+    private Image[] charaImages;
     [SerializeField]
     private GameObject newDeckMark;
 

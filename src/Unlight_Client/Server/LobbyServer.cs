@@ -123,10 +123,29 @@ public class LobbyServer : SessionServer
         MatchServer.Instance.Address = address;
         MatchServer.Instance.Port = portNum;
     }
-    public void ScCreateDeckOk(int deckId, int lastSortOrder, bool result, string deckName, int nextIdxTwo, int nextIdxThree, int[] cardIds) { Logging("ScCreateDeckOk", deckId); }
-    public void ScUpdateDeckOk(int deckId, int lastSortOrder, bool result, int nextIdxTwo, int nextIdxThree, int[] cardIds) { Logging("ScUpdateDeckOk", deckId); }
-    public void ScUpdateDeckNameOk(int deckId, string deckName) { Logging("ScUpdateDeckNameOk", deckId); }
-    public void ScDeleteDeckOk(int deckId) { Logging("ScDeleteDeckOk", deckId); }
+    /// <summary>
+    /// デッキを作った (スタンドインサーバも同じ並び): lastSortOrder=デッキの並び順、result=対戦に使えるデッキか (verified)、
+    /// cardIds=24枚のカードID (空きは0)。ScUpdateDeckOkも同じ
+    /// </summary>
+    public void ScCreateDeckOk(int deckId, int lastSortOrder, bool result, string deckName, int nextIdxTwo, int nextIdxThree, int[] cardIds)
+    {
+        Player.Instance.Avatar.AddSupplyCardDeck(deckId, deckName, result, nextIdxTwo, nextIdxThree, cardIds);
+    }
+
+    public void ScUpdateDeckOk(int deckId, int lastSortOrder, bool result, int nextIdxTwo, int nextIdxThree, int[] cardIds)
+    {
+        Player.Instance.Avatar.UpdateSupplyCardDeck(deckId, result, nextIdxTwo, nextIdxThree, cardIds);
+    }
+
+    public void ScUpdateDeckNameOk(int deckId, string deckName)
+    {
+        Player.Instance.Avatar.UpdateSupplyCardDeckName(deckId, deckName);
+    }
+
+    public void ScDeleteDeckOk(int deckId)
+    {
+        Player.Instance.Avatar.DeleteSupplyCardDeckComplete(deckId);
+    }
 
     public void ScGetCard(int invID, int cardID)
     {
@@ -178,8 +197,45 @@ public class LobbyServer : SessionServer
 
     public void ScGetLotCards(int[] ids) { Logging("ScGetLotCards", ids.Length); }
     public void ScUseItemSuccess(int getItemInvId) { Logging("ScUseItemSuccess", getItemInvId); }
-    public void ScDecompositionResult(int getGold, int getSilverHero, int getGoldHero, int getSlaveModel, int getSilverHeroFragment, int getGoldHeroFragment, int getCoin) { Logging("ScDecompositionResult"); }
-    public void ScCompositionResult(int getGold, int getSilverHero, int getGoldHero, int getSlaveModel, int getSilverHeroFragment, int getGoldHeroFragment, int getCoin) { Logging("ScCompositionResult"); }
+    /// <summary>
+    /// カードを分解した (スタンドインサーバも同じ並び): getGold=カードID、getSilverHero=そのカードの在庫ID、
+    /// getGoldHero, getSlaveModel, getSilverHeroFragment, getGoldHeroFragment, getCoin=分解後のカオシウム 白・緑・青・赤・黄。
+    /// ScCompositionResultも同じ (合成したカード)
+    /// </summary>
+    public void ScDecompositionResult(int getGold, int getSilverHero, int getGoldHero, int getSlaveModel, int getSilverHeroFragment, int getGoldHeroFragment, int getCoin)
+    {
+        Player.Instance.Avatar.UpdateChaosium(getGoldHero, getSlaveModel, getSilverHeroFragment, getGoldHeroFragment, getCoin);
+        if (DeckEditController.Instance != null)
+        {
+            DeckEditController.Instance.DecompositionResult(getGold, getSilverHero, getGoldHero, getSlaveModel, getSilverHeroFragment, getGoldHeroFragment, getCoin);
+        }
+        RemoveCards(new[] { getSilverHero });
+    }
+
+    public void ScCompositionResult(int getGold, int getSilverHero, int getGoldHero, int getSlaveModel, int getSilverHeroFragment, int getGoldHeroFragment, int getCoin)
+    {
+        Player.Instance.Avatar.UpdateChaosium(getGoldHero, getSlaveModel, getSilverHeroFragment, getGoldHeroFragment, getCoin);
+        Player.Instance.Avatar.AddCard(getSilverHero, getGold);
+        if (DeckEditController.Instance != null)
+        {
+            DeckEditController.Instance.CompositionResult(getGold, getSilverHero, getGoldHero, getSlaveModel, getSilverHeroFragment, getGoldHeroFragment, getCoin);
+        }
+    }
+
+    /// <summary>
+    /// 分解したカードを所持カードから除く
+    /// </summary>
+    private void RemoveCards(int[] cardInvIds)
+    {
+        foreach (var list in Player.Instance.Avatar.Cards.Values)
+        {
+            list.RemoveAll(ci => cardInvIds.Contains(ci.InventoryID));
+        }
+        foreach (int id in cardInvIds)
+        {
+            CardInventory.DeleteCardInventory(id);
+        }
+    }
     /// <summary>
     /// アバターのお知らせ一覧 (スタンドインサーバも同じ並び):
     /// nowNotice=お知らせの在庫ID、stopNotice=そのお知らせID (マスターデータ)、popupWindowSelect=既読なら1、
@@ -219,8 +275,31 @@ public class LobbyServer : SessionServer
         Player.Instance.SetAchievements(list);
     }
     public void ScChangeAvatarPartSucc(int[] attachIds) { Logging("ScChangeAvatarPartSucc"); }
-    public void ScDecompositionSurplusCardsConfirm(int getCardCount, int getGold, int getSilverHero, int getSlaveModel, int getCoin) { Logging("ScDecompositionSurplusCardsConfirm"); }
-    public void ScDecompositionSurplusCardsResult(bool result, int getCardCount, int getGold, int getSilverHero, int getSlaveModel, int getCoin, int[] cardInvIds) { Logging("ScDecompositionSurplusCardsResult"); }
+    /// <summary>
+    /// 余剰カードの一括分解で得られるカオシウム (スタンドインサーバも同じ並び):
+    /// getCardCount, getGold, getSilverHero, getSlaveModel, getCoin=白・緑・青・赤・黄
+    /// </summary>
+    public void ScDecompositionSurplusCardsConfirm(int getCardCount, int getGold, int getSilverHero, int getSlaveModel, int getCoin)
+    {
+        if (DeckEditController.Instance != null)
+        {
+            DeckEditController.Instance.SurplusDecompositionConfirm(getCardCount, getGold, getSilverHero, getSlaveModel, getCoin);
+        }
+    }
+
+    /// <summary>
+    /// 余剰カードの一括分解の結果 (スタンドインサーバも同じ並び): getCardCount〜getCoin=分解後のカオシウム 白・緑・青・赤・黄、
+    /// cardInvIds=分解したカードの在庫ID
+    /// </summary>
+    public void ScDecompositionSurplusCardsResult(bool result, int getCardCount, int getGold, int getSilverHero, int getSlaveModel, int getCoin, int[] cardInvIds)
+    {
+        Player.Instance.Avatar.UpdateChaosium(getCardCount, getGold, getSilverHero, getSlaveModel, getCoin);
+        if (DeckEditController.Instance != null)
+        {
+            DeckEditController.Instance.SurplusDecompositionResult(result, getCardCount, getGold, getSilverHero, getSlaveModel, getCoin, cardInvIds);
+        }
+        RemoveCards(cardInvIds);
+    }
     public void ScPromoCodeSuccess()
     {
         if (LobbyController.Instance != null)
@@ -230,7 +309,7 @@ public class LobbyServer : SessionServer
     }
 
     /// <summary>
-    /// エラー番号。プロモコードが通らなかった (25) ならロビーがその旨を出す
+    /// エラー番号。プロモコードが通らなかった (25) ならロビーがその旨を出す。デッキ名が断られた (4) ならデッキ編集が名前を戻す
     /// </summary>
     public new void ScErrorNo(int no)
     {
@@ -239,10 +318,15 @@ public class LobbyServer : SessionServer
             LobbyController.Instance.FaildePromoCodeGet();
             return;
         }
+        if (no == DeckNameError && DeckEditController.Instance != null)
+        {
+            DeckEditController.Instance.DeckNameErrorCallback();
+        }
         base.ScErrorNo(no);
     }
 
     private const int PromoCodeError = 25;
+    private const int DeckNameError = 4;
     /// <summary>
     /// 実績報酬の受け取り結果 (resultCode 0:受け取った それ以外:受け取れなかった)。報酬そのものは個別の通知で届く
     /// </summary>
