@@ -254,6 +254,7 @@ public class MainController : BaseController
         AvatarPartInventory.ResetData();
         Game.ResetData();
         Story.ResetData();
+        CardInventory.__cardInventories.Clear();
     }
 
     /// <summary>
