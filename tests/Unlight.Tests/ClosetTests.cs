@@ -35,5 +35,41 @@ namespace Unlight.Tests
                 Assert.Equal(Player.Instance.Avatar.GetEquipedParts().Count - 2, Worn().Length);
             }
         }
+
+        [Fact]
+        public void AChangeIsSavedOnTheWayBackToTheLobbyWhenTheAnswerIsYes()
+        {
+            using (var server = new TestServer())
+            using (var client = new TestClient(server))
+            {
+                client.RegisterAvatar("saver");
+                var closet = client.Open<AvatarClosetController>(MainController.SceneState.AvatarCloset);
+                closet.OnTouchContents(AvatarClosetController.PartsKind.Onepiece);
+                client.Run(0.5f);
+                Cell(0).OnTap();
+                client.Run(0.5f);
+                closet.GoToLobby();
+                client.Run(0.5f);
+                Alerter.Instance.OnNo();
+                client.Until(() => MainController.Instance.State == MainController.SceneState.Lobby, "the lobby unsaved");
+                Assert.DoesNotContain(Player.Instance.Avatar.GetEquipedParts(), p => p.Type == 12);
+
+                closet = client.Open<AvatarClosetController>(MainController.SceneState.AvatarCloset);
+                closet.OnTouchContents(AvatarClosetController.PartsKind.Onepiece);
+                client.Run(0.5f);
+                Cell(0).OnTap();
+                client.Run(0.5f);
+                closet.GoToLobby();
+                client.Run(0.5f);
+                Alerter.Instance.OnYes();
+                client.Until(() => server.Logged("ScChangeAvatarPartSucc"), "the saved parts");
+                client.Run(0.5f);
+                Alerter.Instance.OnOK();
+                client.Until(() => MainController.Instance.State == MainController.SceneState.Lobby, "the lobby");
+                Assert.Contains(Player.Instance.Avatar.GetEquipedParts(), p => p.Type == 12);
+                lock (server.Server.Sync)
+                    Assert.Contains(server.Server.Accounts.List.Single().Avatar.Parts, p => p.Used == 1 && p.PartId == Player.Instance.Avatar.GetEquipedParts().First(e => e.Type == 12).PartsID);
+            }
+        }
     }
 }
