@@ -28,6 +28,21 @@ namespace Unlight.StandIn
         {
             On("CsCreateAvatarSuccess", "", (c, a) => { });
             On("CsRequestAvatarInfo", "", (c, a) => SendAvatarInfo(c));
+            On("CsRequestOtherAvatarInfo", "i:id", (c, a) => SendOtherAvatarInfo(c, a.Int("id")));
+        }
+
+        /// <summary>ScOtherAvatarInfo layout (as the client's DataServer reads it): avatar id, name, rank (the level),
+        /// the equipped parts "id,id,...". Avatars of accounts and the match server's bots are known.</summary>
+        void SendOtherAvatarInfo(Connection c, int id)
+        {
+            var av = Game.Accounts.List.Select(x => x.Avatar).FirstOrDefault(x => x != null && x.Id == id);
+            var bot = Game.Rooms.FindBot(id);
+            if (av != null)
+                Send(c, Sc("ScOtherAvatarInfo").Int(id).String(av.Name).Int(av.Level).String(string.Join(",", av.Parts.Where(p => p.Used == 1).Select(p => p.PartId))));
+            else if (bot != null)
+                Send(c, Sc("ScOtherAvatarInfo").Int(id).String(bot.Name).Int(bot.Level).String(string.Join(",", bot.PartIds)));
+            else
+                Log("no avatar " + id);
         }
 
         protected override void OnLogin(Connection c) => SendAvatarInfo(c);

@@ -34,6 +34,8 @@ namespace Unlight.StandIn
         AuthServer auth;
         LobbyServer lobby;
         DataServer data;
+        MatchServer match;
+        BattleServer battle;
         HttpServer http;
 
         public GameServer(ServerOptions options)
@@ -50,7 +52,6 @@ namespace Unlight.StandIn
         public int AuthPort => Options.AuthPort;
         public int LobbyPort => Options.LobbyPort;
         public int DataPort => Options.DataPort;
-        /// <summary>Match and battle are not served yet; a port of 0 is resolved to a free one at Start.</summary>
         public int MatchPort => Options.MatchPort;
         public int BattlePort => Options.BattlePort;
         public int HttpPort => Options.HttpPort;
@@ -63,6 +64,8 @@ namespace Unlight.StandIn
         public List<StarterDeck> StarterDecks { get; private set; }
         /// <summary>Signed-in sessions: uid to the session key string (lowercase hex of K).</summary>
         public Dictionary<int, string> Sessions { get; } = new Dictionary<int, string>();
+        /// <summary>The rooms the match server made and the battle server plays, and their bots.</summary>
+        public Rooms Rooms { get; } = new Rooms();
 
         public void Start()
         {
@@ -72,6 +75,8 @@ namespace Unlight.StandIn
             auth = new AuthServer(this);
             lobby = new LobbyServer(this);
             data = new DataServer(this);
+            match = new MatchServer(this);
+            battle = new BattleServer(this);
             http = new HttpServer(this, Options.WwwPath);
             try
             {
@@ -83,8 +88,10 @@ namespace Unlight.StandIn
                 Options.DataPort = data.Port;
                 http.Start(Options.HttpPort);
                 Options.HttpPort = http.Port;
-                if (Options.MatchPort == 0) Options.MatchPort = Net.FreePort();
-                if (Options.BattlePort == 0) Options.BattlePort = Net.FreePort();
+                match.Start(Options.MatchPort);
+                Options.MatchPort = match.Port;
+                battle.Start(Options.BattlePort);
+                Options.BattlePort = battle.Port;
             }
             catch
             {
@@ -92,8 +99,8 @@ namespace Unlight.StandIn
                 throw;
             }
             IsRunning = true;
-            Log("[server] started: auth " + AuthPort + ", lobby " + LobbyPort + ", data " + DataPort + ", http " + HttpPort +
-                " (match " + MatchPort + " and battle " + BattlePort + " not served yet); " +
+            Log("[server] started: auth " + AuthPort + ", lobby " + LobbyPort + ", data " + DataPort + ", match " + MatchPort + ", battle " + BattlePort +
+                ", http " + HttpPort + "; " +
                 Accounts.List.Count + " accounts" + (Options.AccountsFile != null ? " in " + Options.AccountsFile : " in memory"));
         }
 
@@ -110,6 +117,8 @@ namespace Unlight.StandIn
             auth?.Stop();
             lobby?.Stop();
             data?.Stop();
+            match?.Stop();
+            battle?.Stop();
             http?.Stop();
         }
 

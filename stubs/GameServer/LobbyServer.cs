@@ -49,6 +49,7 @@ namespace Unlight.StandIn
         protected override void OnLogin(Connection c)
         {
             Send(c, Sc("ScDataServerInfo").String(Game.Host).Int(Game.DataPort));
+            Send(c, Sc("ScMatchServerInfo").String(Game.Host).Int(Game.MatchPort));
             if (c.Account.Avatar == null) SendRegistrationInfo(c);
         }
 

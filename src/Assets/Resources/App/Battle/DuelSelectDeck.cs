@@ -10,7 +10,7 @@ public class DuelSelectDeck : MonoBehaviour
     [SerializeField]
     private Text deckName;
     [SerializeField]
-    private Image[] charaImages = new Image[3];
+    private Image[] charaImages;
 
     private int index;
     private int deckId;
