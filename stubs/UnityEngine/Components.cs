@@ -128,7 +128,9 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        public Mesh mesh;
+        Mesh m;
+        /// <summary>As in Unity, the filter's own mesh (made on first use).</summary>
+        public Mesh mesh { get { return m ?? (m = new Mesh { name = name }); } set { m = value; } }
     }
 
     public class AudioSource : Behaviour

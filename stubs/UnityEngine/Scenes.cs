@@ -112,7 +112,11 @@ namespace UnityEngine.SceneManagement
             var rec = new SceneRecord { name = name, loaded = true };
             scenes.Add(rec);
             if (active == null || mode == LoadSceneMode.Single) active = rec;
-            SceneFiles.Build(file.Where(o => o.prefab == null).ToList(), false, new Scene(rec));
+            // a prefab's objects (the one naming it and those under it) are templates, not scene objects
+            var names = new HashSet<string>();
+            var templates = new HashSet<ObjectSpec>();
+            foreach (var o in file.Where(o => o.prefab != null || (o.parent != null && names.Contains(o.parent)))) { names.Add(o.name); templates.Add(o); }
+            SceneFiles.Build(file.Where(o => !templates.Contains(o)).ToList(), false, new Scene(rec));
         }
 
         internal static void Reset()
@@ -324,7 +328,7 @@ namespace UnityEngine
                     IList list = ft.IsArray ? (IList)Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
                     for (int i = 0; i < n; i++)
                     {
-                        object e = Make(et, f.Name + "[" + i + "]", owner, null);
+                        object e = Make(et, f.Name + "[" + i + "]", owner, arrays);
                         if (ft.IsArray) list[i] = e; else list.Add(e);
                     }
                     f.SetValue(target, list);
@@ -336,11 +340,25 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The owner's child of that name (the scene file's, else a new one).</summary>
+        static GameObject Child(GameObject owner, string name)
+        {
+            var found = owner.transform.Find(name);
+            if (found != null) return found.gameObject;
+            var child = new GameObject(name, owner.isAsset);
+            child.transform.SetParent(owner.transform, false);
+            return child;
+        }
+
         static object Make(Type t, string name, GameObject owner, Dictionary<string, int> arrays)
         {
             if (t == typeof(string)) return "";
             if (t == typeof(GameObject) || t.IsSubclassOf(typeof(Component)))
             {
+                if (t == typeof(Transform) || t == typeof(RectTransform))
+                {
+                    return Child(owner, name).transform; // a place of its own (every object has a transform)
+                }
                 if (t != typeof(GameObject))
                 {
                     for (var a = owner.transform; a != null; a = a.parent)
@@ -351,14 +369,7 @@ namespace UnityEngine
                     t = Concrete(t);
                     if (t == null) return null;
                 }
-                var childT = owner.transform.Find(name);
-                GameObject child;
-                if (childT != null) child = childT.gameObject;
-                else
-                {
-                    child = new GameObject(name, owner.isAsset);
-                    child.transform.SetParent(owner.transform, false);
-                }
+                var child = Child(owner, name);
                 if (t == typeof(GameObject)) return child;
                 var comp = child.GetComponent(t) ?? Engine.AddComponent(child, t, false);
                 Wire(comp, arrays);
@@ -372,8 +383,11 @@ namespace UnityEngine
             }
             if (IsPlainSerializable(t))
             {
-                var inst = Activator.CreateInstance(t, true);
-                WireFields(inst, t.Name, owner, arrays);
+                // as Unity, a class without a parameterless constructor is made without running one
+                var inst = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                // an array element ("field[i]") keeps its objects under a child of that name, apart from the other elements'
+                WireFields(inst, t.Name, name.EndsWith("]") ? Child(owner, name) : owner, arrays);
                 return inst;
             }
             return t.IsValueType ? Activator.CreateInstance(t) : null;

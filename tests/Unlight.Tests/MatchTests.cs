@@ -14,8 +14,8 @@ namespace Unlight.Tests
             client.Until(() => Player.Instance.GetState() == PlayerState.AvatarRegister, "the avatar registration");
             MainController.Instance.SwitchState(MainController.SceneState.Register);
             client.Until(() => TestClient.Find<RegisterController>() != null, "the register scene");
-            client.Run(1f);
             var register = TestClient.Find<RegisterController>();
+            client.Until(() => register.avatarImage.All(a => a.OK), "the candidates' pictures"); // a picture left half made keeps MergeUI busy
             register.SelectAvatar(1);
             EngineHost.TypeInto(GameObject.Find("Register/InputNameField"), name);
             register.OKAvatarName();

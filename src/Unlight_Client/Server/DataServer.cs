@@ -28,7 +28,14 @@ public class DataServer : SessionServer
 
     #region Client To Server
 
-    public void CsLogOut() { Send(command.CsLogout()); }
+    /// <summary>
+    /// データサーバを抜けて切断する (対戦に入った時)
+    /// </summary>
+    public void CsLogOut()
+    {
+        Send(command.CsLogout());
+        Close();
+    }
     public void CsRequestAvatarInfo() { Send(command.CsRequestAvatarInfo()); }
     public void getOtherAvatarInfo(int id) { Send(command.CsRequestOtherAvatarInfo(id)); }
     public void CsGetStory(int libId, int num, int lang) { Send(command.CsGetStory(libId, num, lang)); }

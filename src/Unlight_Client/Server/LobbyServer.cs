@@ -31,7 +31,14 @@ public class LobbyServer : SessionServer
 
     #region Client To Server
 
-    public void CsLogOut() { Send(command.CsLogout()); }
+    /// <summary>
+    /// ロビーを抜けて切断する (対戦に入った時)
+    /// </summary>
+    public void CsLogOut()
+    {
+        Send(command.CsLogout());
+        Close();
+    }
     public void CsRetakeRegisterAvatarParts() { Send(command.CsRetakeRegisterAvatarParts()); }
     public void CsCreateAvatar(string name, string parts, int deck, string deckName) { Send(command.CsCreateAvatar(name, parts, deck, deckName)); }
 

@@ -36,7 +36,7 @@ public class ULConstant
     {
         get
         {
-            var set = new Dictionary<int, string>();
+            var set = new Dictionary<int, string> { { 0, string.Empty } }; // モンスターやアーティファクト (キャラクター無し)
             foreach (var lib in Library.All().Where(l => l.CharactorId != 0))
             {
                 set[lib.CharactorId] = I2.Loc.ScriptLocalization.Get(lib.Name);

@@ -29,6 +29,8 @@ namespace Unlight.Network
         private readonly List<byte[]> received = new List<byte[]>();
         private bool closed;
         private bool closedByClient;
+        // 相手が切った (読み込みスレッドが知る)。メインスレッドへは Deliver で届けるので、それまでは接続中のまま
+        private volatile bool remoteClosed;
 
         public bool Connected
         {
@@ -152,7 +154,7 @@ namespace Unlight.Network
             catch (Exception)
             {
             }
-            closed = true;
+            remoteClosed = true;
         }
 
         private bool ReadFully(byte[] buffer)
@@ -177,7 +179,7 @@ namespace Unlight.Network
         {
             while (true)
             {
-                bool wasClosed = closed;
+                bool wasClosed = closed || remoteClosed;
                 List<byte[]> list = null;
                 lock (sync)
                 {
@@ -200,6 +202,7 @@ namespace Unlight.Network
                 }
                 if (wasClosed && list == null)
                 {
+                    closed = true;
                     if (!closedByClient && closeAction != null)
                     {
                         closeAction();

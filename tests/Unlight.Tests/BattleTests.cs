@@ -1,0 +1,166 @@
+using System.Linq;
+using Unlight.Models;
+using UnityEngine;
+using Xunit;
+
+namespace Unlight.Tests
+{
+    public class BattleTests
+    {
+        /// <summary>A casual match from the matching screen, until the first turn's play phase with its hand of five.</summary>
+        static EntrantManager EnterBattle(TestClient client, string name)
+        {
+            var match = MatchTests.OpenMatch(client, name);
+            GameObject.Find("Match/DuelSelectDecks[0]").GetComponent<DuelSelectDeck>().OnClick();
+            match.OnButtonCasual();
+            client.Until(() => MainController.Instance.State == MainController.SceneState.Battle, "the battle");
+            EngineHost.Exceptions.Clear();
+            client.Until(() => PlayPhase(client, 5), "the first play phase", 90f);
+            return TestClient.Find<EntrantManager>();
+        }
+
+        /// <summary>The player may play and holds that many cards (the draw shown).</summary>
+        static bool PlayPhase(TestClient client, int cards)
+        {
+            var entrants = TestClient.Find<EntrantManager>();
+            return entrants != null && entrants.entrantHand != null && !InputGestureManager.Instance.IsAllOff &&
+                entrants.entrantHand.GetCardCount() == cards && Enumerable.Range(0, cards).All(i => entrants.entrantHand.GetCard(i).IsPickable());
+        }
+
+        static Vector2 At(Component c) => EngineHost.ScreenPosition(c.gameObject);
+
+        /// <summary>Drags a hand card as a player does: press on the hand's touch area (above the hand), slide along it to the
+        /// card's column, then up onto the target (the card rides a little above the pointer).</summary>
+        static void Drag(TestClient client, EntrantManager entrants, Card card, Vector2 target)
+        {
+            Vector2 area = At(entrants.entrantHand.transform.Find("handTouchArea"));
+            EngineHost.PointerDown(area.x - 250, area.y);
+            client.Run(0.1f);
+            EngineHost.PointerMove(At(card).x, area.y);
+            client.Run(0.3f);
+            EngineHost.PointerMove(target.x, target.y - 20);
+            client.Run(1f);
+            EngineHost.PointerUp(target.x, target.y - 20);
+            client.Run(1f);
+        }
+
+        static Card HandCard(EntrantManager entrants, bool attack)
+        {
+            var hand = entrants.entrantHand;
+            return Enumerable.Range(0, hand.GetCardCount()).Select(hand.GetCard).FirstOrDefault(c => attack ? c.IsAttackCard : c.IsPurchaseCard && !c.IsAttackCard);
+        }
+
+        [Fact]
+        public void TheBattleOpensWithBothAvatarsTheTableTheDiceAndAHandOfFive()
+        {
+            using (var server = new TestServer())
+            using (var client = new TestClient(server))
+            {
+                var entrants = EnterBattle(client, "opener");
+                var ui = TestClient.Find<EntrantUI>();
+                Assert.Equal("opener", ui.GetEntrantAvatar(0).AvataInfoUI.NameText.text);
+                Assert.StartsWith("Bot", ui.GetEntrantAvatar(1).AvataInfoUI.NameText.text);
+                Assert.True(ui.GetEntrantAvatar(1).AvataInfoUI.AvatarFace.OK);
+                var table = entrants.Entrant.GetTable();
+                Assert.All(Enumerable.Range(0, 4), i => Assert.True(table.GetFigure(i).IsMonster || table.GetFigure(i).IsArtifact));
+                Assert.Equal(4, Game.Instance.Table.BaseDiceSet.Length);
+                Assert.Equal(4, table.DiceManager.GetComponentsInChildren<Dice>().Length);
+                Assert.Equal(3, Enumerable.Range(0, 3).Count(i => entrants.entrantSupply.GetCard(i).CardData.Price > 0));
+                var hand = Enumerable.Range(0, 5).Select(i => entrants.entrantHand.GetCard(i).ID).ToArray();
+                Assert.True(server.Logged("ScGameDrawPhase [" + string.Join(",", hand) + "]"));
+                Assert.Empty(EngineHost.Exceptions);
+            }
+        }
+    
+        static string Text(Component c, string child) => c.transform.Find(child).GetComponent<TMPro.TMP_Text>().text;
+
+        static void EndTurn(TestClient client, int turn)
+        {
+            TestClient.Find<EntrantUI>().OnPlayerTurnEnd();
+            client.Until(() => Text(TestClient.Find<EntrantUI>(), "turnSign") == turn.ToString() && PlayPhase(client, 5), "turn " + turn, 60f);
+        }
+
+        [Fact]
+        public void CardsGoOnThePilesTheirKindAllowsAndOthersComeBack()
+        {
+            using (var server = new TestServer())
+            using (var client = new TestClient(server))
+            {
+                var entrants = EnterBattle(client, "dropper");
+                var table = entrants.Entrant.GetTable();
+                var supply = entrants.entrantSupply;
+                // the hand and the table are dealt at random: what this turn can't do waits for the next
+                bool monster = false, artifact = false, bought = false, refused = false;
+                for (int turn = 2; !(monster && artifact && bought && refused); turn++)
+                {
+                    int slot(bool isMonster) => Enumerable.Range(0, 4).FirstOrDefault(i => table.GetFigure(i) != null && table.GetFigure(i).IsMonster == isMonster, -1);
+                    var attacker = HandCard(entrants, true);
+                    if (!monster && attacker != null && slot(true) >= 0)
+                    {
+                        int id = attacker.ID, count = entrants.entrantHand.GetCardCount();
+                        Drag(client, entrants, attacker, At(table.GetCard(slot(true))));
+                        client.Until(() => entrants.entrantHand.GetCardCount() == count - 1, "the attack card on the monster's pile");
+                        Assert.Equal(new[] { id }, Game.Instance.PlayerEntrant().GetPiledCards(slot(true), true));
+                        monster = true;
+                    }
+                    var buyer = HandCard(entrants, false);
+                    if (!artifact && buyer != null && slot(false) >= 0)
+                    {
+                        int count = entrants.entrantHand.GetCardCount();
+                        Drag(client, entrants, buyer, At(table.GetCard(slot(false))));
+                        client.Until(() => entrants.entrantHand.GetCardCount() == count - 1, "the purchase card on the artifact's pile");
+                        artifact = true;
+                    }
+                    buyer = HandCard(entrants, false);
+                    if (!bought && buyer != null)
+                    {
+                        var top = supply.GetCard(1);
+                        Drag(client, entrants, buyer, At(top));
+                        int left = top.CardData.Price - buyer.CardData.GP;
+                        client.Until(() => top.LeftPrice == System.Math.Max(0, left), "the supply card's price left");
+                        bought = true;
+                    }
+                    var attackOnly = Enumerable.Range(0, entrants.entrantHand.GetCardCount()).Select(entrants.entrantHand.GetCard).FirstOrDefault(c => !c.IsPurchaseCard);
+                    if (!refused && attackOnly != null && slot(false) >= 0)
+                    {
+                        int count = entrants.entrantHand.GetCardCount();
+                        Drag(client, entrants, attackOnly, At(table.GetCard(slot(false))));
+                        client.Run(2f);
+                        Assert.Equal(count, entrants.entrantHand.GetCardCount());
+                        Assert.True(attackOnly.IsPickable());
+                        // the server refuses it too: the card stays in the hand, which is touchable again
+                        BattleController.Instance.DropCard(attackOnly.ID, attackOnly.HolderIndex, 1, slot(false));
+                        client.Until(() => server.Logged("ScEntrantDropCardFailureEvent 0 " + attackOnly.ID), "the refusal");
+                        client.Until(() => !InputGestureManager.Instance.IsAllOff, "the hand touchable again");
+                        Assert.Equal(count, entrants.entrantHand.GetCardCount());
+                        refused = true;
+                    }
+                    if (!(monster && artifact && bought && refused)) EndTurn(client, turn);
+                }
+                Assert.Empty(EngineHost.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void EndingTheTurnStartsTheNextAndTheDiscardRefillsTheDeck()
+        {
+            using (var server = new TestServer())
+            using (var client = new TestClient(server))
+            {
+                EnterBattle(client, "ender");
+                var me = Game.Instance.PlayerEntrant();
+                for (int turn = 2; turn <= 4; turn++)
+                {
+                    EndTurn(client, turn);
+                    Assert.Equal(5 * (turn - 1), me.TrashList.Count);
+                    Assert.Equal(5 * (turn - 1), int.Parse(Text(BattleController.Instance, "discardCountInfo")));
+                }
+                // 20 drawn of 24: the fifth hand takes the last 4 and one of the shuffled discard
+                EndTurn(client, 5);
+                Assert.Empty(me.TrashList);
+                Assert.Equal(5, me.HandList.Count);
+                Assert.Empty(EngineHost.Exceptions);
+            }
+        }
+}
+}
