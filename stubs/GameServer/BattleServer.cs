@@ -77,7 +77,7 @@ namespace Unlight.StandIn
         /// <summary>An entrant: the player (index 0) or the bot (index 1).</summary>
         sealed class Side
         {
-            public int Index, AvatarId, Hp, Shard;
+            public int Index, AvatarId, Hp;
             public string Name;
             public List<int> All, Deck, Hand = new List<int>(), Trash = new List<int>();
             /// <summary>One pile of action cards per character of the deck; the first card is face up.</summary>
@@ -215,6 +215,7 @@ namespace Unlight.StandIn
                 ids.Add(b.Table[i]);
                 slots.Add(i);
             }
+            // ScTableDrawCardsEvent layout: card ids, table slots, boss flags (1: a boss; none here)
             if (ids.Count > 0) Send(c, Sc("ScTableDrawCardsEvent").Ints(ids).Ints(slots).Ints(new int[ids.Count]));
             b.Dice = Enumerable.Range(0, DiceCount).Select(_ => Random.Shared.Next(6)).ToArray();
             Send(c, Sc("ScGameOpenCommonDice").Ints(b.Dice));
@@ -272,7 +273,9 @@ namespace Unlight.StandIn
             return CardData(card)?.Int(attack ? "bp" : "gp") ?? 0;
         }
 
-        /// <summary>Puts the card on the pile and tells the player: their own drops in full, the bot's as a card on a table pile.</summary>
+        /// <summary>Puts the card on the pile and tells the player: their own drops in full, the bot's as a card on a table pile.
+        /// ScEntrantDropCardSuccessEvent layout: entrant, card id, hand index, dist (1 table, 2 supply), dist index, the card's
+        /// points there; ScSupplyUpdateCardPriceEvent: supply pile index, the price left.</summary>
         void Place(Battle b, Side s, int index, int dist, int distIndex)
         {
             int card = s.Hand[index];

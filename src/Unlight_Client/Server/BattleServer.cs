@@ -41,7 +41,7 @@ public class BattleServer : SessionServer, IBattleServer
     }
 
     /// <summary>
-    /// 場のカードの位置 (無ければ-1)
+    /// 場のカードの位置 (無ければ-1)。場のカードは組み立て (ScMatchOk) と補充 (ScTableDrawCardsEvent) で覚える
     /// </summary>
     private static int TableIndex(int cardId)
     {
@@ -101,6 +101,7 @@ public class BattleServer : SessionServer, IBattleServer
             new Unlight.Models.Entrant(entrant2[0], name.Length > 1 ? name[1] : string.Empty, entrant2[1], entrant2[2], 1, myIndex == 1, supply2, supplyNum2, hand2, deckNum2, deck2),
         };
         var table = new Unlight.Models.Table(tableCards, tableRule[0], tableRule[1]);
+        table.AddCard(tableCards);
         Game.Instance.Setup(entrants, myIndex, table, stageId, maxTurn, playWaitSec);
     }
 
@@ -170,8 +171,15 @@ public class BattleServer : SessionServer, IBattleServer
         Me.TurnEnd();
     }
 
+    /// <summary>
+    /// 場の補充: カードID、場の位置、ボスか (1:ボス) (スタンドインサーバも同じ)
+    /// </summary>
     public void ScTableDrawCardsEvent(int[] ids, int[] tableIndexes, int[] supplyIndexes)
     {
+        for (int i = 0; i < ids.Length; i++)
+        {
+            Game.Instance.Table.ChangeCard(ids[i], tableIndexes[i]);
+        }
         Game.Instance.Table.DrawCardSet(ids, tableIndexes, supplyIndexes);
     }
 
@@ -220,6 +228,9 @@ public class BattleServer : SessionServer, IBattleServer
         Game.Instance.Table.UpdateCardHp(cardIndex, cardHp);
     }
 
+    /// <summary>
+    /// サプライの残り価格: サプライの山の番号、残りの価格 (スタンドインサーバも同じ)
+    /// </summary>
     public void ScSupplyUpdateCardPriceEvent(int cardId, int cardPrice)
     {
         Me.UpdateSupplyCardPrice(cardId, cardPrice);
@@ -455,11 +466,17 @@ public class BattleServer : SessionServer, IBattleServer
         Game.Instance.Entrant(entrant).Damage(pointTable, pointHand, pointNextBackAttack, pointTmpAttack);
     }
 
+    /// <summary>
+    /// ドロップ成功: 参加者、カードID、手札の位置、置き先 (1:場 2:サプライ)、置き先の番号、そのカードの点 (攻撃か購買) (スタンドインサーバも同じ)
+    /// </summary>
     public void ScEntrantDropCardSuccessEvent(int entrant, int cardId, int cardIndex, int distType, int distIndex, int effectFlag)
     {
         Game.Instance.Entrant(entrant).DropCardSucsess(cardId, cardIndex, distType, distIndex, effectFlag);
     }
 
+    /// <summary>
+    /// ドロップ失敗: 参加者、カードID、手札に戻すカードの位置 (スタンドインサーバも同じ)
+    /// </summary>
     public void ScEntrantDropCardFailureEvent(int entrant, int cardId, int tableExist)
     {
         Game.Instance.Entrant(entrant).DropCardFailure(cardId, tableExist);
@@ -575,6 +592,9 @@ public class BattleServer : SessionServer, IBattleServer
         Me.DrawSupplyCardSet(newCardIds, newCardClassIds, newCardPrices);
     }
 
+    /// <summary>
+    /// ターン終わりに捨て札へ: 参加者、手札、山に置いたカード (場の山、サプライの山の順)、このターンに得たカード (スタンドインサーバも同じ)
+    /// </summary>
     public void ScEntrantClearHandEvent(int entrant, int[] backCards, int[] frontHandCards, int[] backHandCards)
     {
         Game.Instance.Entrant(entrant).ClearHand(backCards, frontHandCards, backHandCards);
