@@ -20,7 +20,7 @@ namespace Unlight.StandIn
         /// <summary>ScErrorNo for a deck that is not one of the avatar's verified decks ("デッキエラー").</summary>
         public const int ErrorDeck = 12;
         /// <summary>How long (ms) a player waits before a bot takes the other seat.</summary>
-        const int BotJoinsAfter = 1500;
+        const int BotJoinsAfter = 4000;
 
         /// <summary>Players waiting for an opponent: connection to the deck and stage they asked for.</summary>
         readonly Dictionary<Connection, Room> waiting = new Dictionary<Connection, Room>();

@@ -49,14 +49,14 @@ namespace Unlight.Tests
                 match.CloseWaitingHandler();
                 client.Until(() => server.Logged("[match] <- CsLogout"), "the cancel");
                 client.Until(() => MatchServer.Instance.IsLogin, "matching again");
-                client.Run(8f);
-                Assert.False(server.Logged("ScMatchOk"));
 
                 match.OnButtonCasual();
                 client.Until(() => Child("WaitingStageName").text == ": " + Stage.ID(2).Name, "the casual stage");
                 client.Until(() => MainController.Instance.State == MainController.SceneState.Battle, "the battle");
-                Assert.NotEqual(-1, Player.Instance.MatchRoomID);
-                Assert.True(OtherAvatar.GetOtherAvatar(server.Server.Rooms.Find(Player.Instance.MatchRoomID).Bot.Id).IsLoaded);
+                var room = server.Server.Rooms.Find(Player.Instance.MatchRoomID);
+                Assert.Equal(Unlight.StandIn.MatchServer.CasualStage, room.StageId);
+                lock (server.Log) Assert.Single(server.Log, l => l.Contains("-> ScMatchOk")); // the cancelled wait made no room
+                Assert.True(OtherAvatar.GetOtherAvatar(room.Bot.Id).IsLoaded);
             }
         }
 
