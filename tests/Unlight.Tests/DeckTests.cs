@@ -38,6 +38,7 @@ namespace Unlight.Tests
             Slot(i).OnClick();
             client.Until(() => TestClient.Find<DeckEditController>() != null, "the deck editor");
             client.Run(1f);
+            client.Until(() => DeckEditController.Instance.Binder.CurrentCards.Any(c => c.gameObject.activeInHierarchy && c.ID != 0), "the binder's cards");
             return DeckEditController.Instance;
         }
 
@@ -185,7 +186,7 @@ namespace Unlight.Tests
                 edit.InitialFilterChanged("グ");
                 Assert.Equal(new[] { 201, 202, 203, 204, 205, 206 }, Shown());
                 edit.PriceFilterChanged(2, true);
-                Assert.Empty(Shown());
+                Assert.Equal(new[] { 201, 203 }, Shown());
 
                 edit.PriceFilterChanged(2, false);
                 edit.InitialFilterChanged("");

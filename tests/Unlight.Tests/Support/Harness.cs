@@ -114,20 +114,21 @@ namespace Unlight.Tests
 
         public void Run(float seconds) { EngineHost.RunFor(seconds); }
 
-        /// <summary>As a new player: signed up, the Register scene, candidate 2, a name, OK; ends in the lobby with the avatar made.</summary>
+        /// <summary>As a new player: signed up, the Register scene, candidate 2 once the pictures are made, a name, OK; ends in the lobby with the avatar made and its picture.</summary>
         public void RegisterAvatar(string name)
         {
             Until(() => Unlight.Models.Player.Instance.GetState() == Unlight.Models.PlayerState.AvatarRegister, "the sign-up");
             MainController.Instance.SwitchState(MainController.SceneState.Register);
             Until(() => Find<RegisterController>() != null, "the register scene");
-            Run(1f);
             var register = Find<RegisterController>();
+            Until(() => register.avatarImage.All(a => a.OK), "the candidates' pictures"); // a picture left half made keeps MergeUI busy
             register.SelectAvatar(1);
             EngineHost.TypeInto(GameObject.Find("Register/InputNameField"), name);
             register.OKAvatarName();
             Until(() => Unlight.Models.Player.Instance.GetState() == Unlight.Models.PlayerState.AvatarReady, "the avatar");
             Until(() => MainController.Instance.State == MainController.SceneState.Lobby, "the lobby");
             Run(1f);
+            Until(() => !MergeUI.Instance.IsBusy, "the lobby's avatar picture");
         }
 
         /// <summary>Switches scenes as a GoTo button does and waits for the scene's controller.</summary>
