@@ -268,8 +268,11 @@ namespace DG.Tweening
             Run(local);
         }
 
-        /// <summary>Runs the items due by that time, in timeline order; items that a callback adds
-        /// and that are due already run in the same pass.</summary>
+        /// <summary>How far (seconds) float rounding of summed start times may put an item's end past its sequence's.</summary>
+        const float Epsilon = 1e-4f;
+
+        /// <summary>Runs the items due by that time (give or take the rounding), in timeline order; items that a
+        /// callback adds and that are due already run in the same pass.</summary>
         void Run(float to)
         {
             int count;
@@ -280,7 +283,7 @@ namespace DG.Tweening
                 foreach (var i in order)
                 {
                     if (!active) return;
-                    if (i.start > to) continue;
+                    if (i.start > to + Epsilon) continue;
                     if (i.callback != null)
                     {
                         if (i.fired) continue;
@@ -289,7 +292,7 @@ namespace DG.Tweening
                     }
                     else if (!i.tween.complete && i.tween.active)
                     {
-                        i.tween.Goto(to - i.start);
+                        i.tween.Goto(to - i.start + Epsilon);
                     }
                 }
             } while (items.Count != count);

@@ -9,8 +9,9 @@ namespace Unlight.StandIn
     /// and shard points; a table of monsters (HP) and artifacts (price) from the master data; common dice; each turn a
     /// hand of five from the entrant's 24-card deck (the discard shuffled back in when it runs out); both entrants play
     /// at once, dropping attack cards on monsters and purchase cards on artifacts or on their supply (one pile of action
-    /// cards per character of the deck), until both end their play.</summary>
-    public sealed class BattleServer : SessionServer
+    /// cards per character of the deck), until both end their play. The resolution, the cards' powers, the AI and the
+    /// result are in BattleRules.cs.</summary>
+    public sealed partial class BattleServer : SessionServer
     {
         static readonly string[] CsNames =
         {
@@ -62,7 +63,7 @@ namespace Unlight.StandIn
             "ScUpdateAchievementProgress", "ScHandCardsTmpDataUpdate",
         };
 
-        const int HandSize = 5, TableSlots = 4, DiceCount = 4, StartHp = 20, PlaySeconds = 60;
+        const int HandSize = 5, TableSlots = 4, DiceCount = 4, StartHp = 20;
         /// <summary>Where a card is dropped (CsEntrantDropCardAction's distType).</summary>
         const int DistTable = 1, DistSupply = 2;
         const int KindArtifact = 2, KindMonster = 4;
@@ -77,13 +78,19 @@ namespace Unlight.StandIn
         /// <summary>An entrant: the player (index 0) or the bot (index 1).</summary>
         sealed class Side
         {
-            public int Index, AvatarId, Hp;
+            public int Index, AvatarId, Hp, Sp;
             public string Name;
             public List<int> All, Deck, Hand = new List<int>(), Trash = new List<int>();
+            /// <summary>The cards got this turn (artifacts and bought action cards), in the order the client was told.</summary>
+            public List<int> Got = new List<int>();
+            /// <summary>The deck's three characters.</summary>
+            public List<int> Charas = new List<int>();
             /// <summary>One pile of action cards per character of the deck; the first card is face up.</summary>
             public List<List<int>> Supply = new List<List<int>>();
             public List<Drop> Drops = new List<Drop>();
             public bool Ended;
+            /// <summary>The play timer ran out and the AI plays for the player until they act again.</summary>
+            public bool Ai;
         }
 
         sealed class Battle
@@ -93,9 +100,13 @@ namespace Unlight.StandIn
             public Side[] Sides;
             public List<int> TableDeck;
             public int[] Table = new int[TableSlots];
+            /// <summary>The hit points left of the monsters on the table.</summary>
+            public int[] TableHp = new int[TableSlots];
             public int[] Dice = new int[0];
             public int Turn, MaxTurn;
-            public bool Started, Playing;
+            public bool Started, Playing, Over;
+            /// <summary>The player's selection that a card's power started (null: none).</summary>
+            public Pick Pick;
             public Side Me => Sides[0];
         }
 
@@ -107,13 +118,16 @@ namespace Unlight.StandIn
             On("CsBattleOk", "", (c, a) => BattleOk(c));
             On("CsEntrantDropCardAction", "i:card b:index b:dist b:distIndex", DropCard);
             On("CsEntrantOnCancelAction", "", (c, a) => EndPlay(c));
+            RegisterPicks();
         }
 
         protected override void OnLogin(Connection c) { }
 
         protected override void OnClosed(Connection c)
         {
-            if (battles.Remove(c, out var b)) Game.Rooms.Remove(b.Room);
+            if (!battles.Remove(c, out var b)) return;
+            b.Over = true;
+            Game.Rooms.Remove(b.Room);
         }
 
         MasterRecord CardData(int id) => Game.MasterData.ById("CardParamSet", id);
@@ -128,6 +142,7 @@ namespace Unlight.StandIn
             foreach (int start in charaStarts)
             {
                 int chara = start < deck.Count ? CardData(deck[start])?.Int("charactor_id") ?? 0 : 0;
+                side.Charas.Add(chara);
                 side.Supply.Add(Shuffled(Game.MasterData.Records("CardParamSet")
                     .Where(r => r.Int("kind") == 1 && r.Int("charactor_id") == chara && r.Int("price") > 0).Select(r => r.Int("id"))));
             }
@@ -157,17 +172,23 @@ namespace Unlight.StandIn
                 TableDeck = Shuffled(Game.MasterData.Records("CardParamSet")
                     .Where(r => r.Int("kind") == KindMonster || r.Int("kind") == KindArtifact).SelectMany(r => new[] { r.Int("id"), r.Int("id") })),
             };
-            for (int i = 0; i < TableSlots; i++) b.Table[i] = TakeTableCard(b);
+            for (int i = 0; i < TableSlots; i++) PutTableCard(b, i);
             battles[c] = b;
             Log("battle in room " + room.Id + ": " + avatar.Name + " against " + bot.Name);
             Send(c, MatchOk(b));
         }
 
-        int TakeTableCard(Battle b)
+        /// <summary>Deals the next card of the table deck into the slot (0 when the deck is out); a monster comes with its HP.</summary>
+        int PutTableCard(Battle b, int slot)
         {
-            if (b.TableDeck.Count == 0) return 0;
-            int card = b.TableDeck[0];
-            b.TableDeck.RemoveAt(0);
+            int card = 0;
+            if (b.TableDeck.Count > 0)
+            {
+                card = b.TableDeck[0];
+                b.TableDeck.RemoveAt(0);
+            }
+            b.Table[slot] = card;
+            b.TableHp[slot] = card == 0 ? 0 : CardData(card)?.Int("hp") ?? 0;
             return card;
         }
 
@@ -184,7 +205,7 @@ namespace Unlight.StandIn
             Side p = b.Sides[0], o = b.Sides[1];
             return Sc("ScMatchOk").Byte(0).Ints(new[] { p.AvatarId, p.Hp, StartHp }).String(p.Name + "," + o.Name)
                 .Ints(new[] { o.AvatarId, o.Hp, StartHp }).Ints(b.Table).Ints(new[] { b.TableDeck.Count, TableSlots })
-                .Byte(SupplyLeft(p)).Byte(SupplyLeft(o)).Byte(PlaySeconds).Byte(b.MaxTurn)
+                .Byte(SupplyLeft(p)).Byte(SupplyLeft(o)).Byte(Game.Options.PlaySeconds).Byte(b.MaxTurn)
                 .Ints(p.All).Byte(p.Deck.Count).Ints(o.All).Ints(Faces(p)).Ints(Faces(o)).Ints(p.Hand).Ints(o.Hand)
                 .Int(b.Room.StageId).Byte(o.Deck.Count).Ints(new int[0]).Ints(new int[0]).Int(0).Int(0);
         }
@@ -209,9 +230,7 @@ namespace Unlight.StandIn
             var slots = new List<int>();
             for (int i = 0; i < TableSlots; i++)
             {
-                if (b.Table[i] != 0) continue;
-                b.Table[i] = TakeTableCard(b);
-                if (b.Table[i] == 0) continue;
+                if (b.Table[i] != 0 || PutTableCard(b, i) == 0) continue;
                 ids.Add(b.Table[i]);
                 slots.Add(i);
             }
@@ -227,7 +246,8 @@ namespace Unlight.StandIn
             }
             b.Playing = true;
             Send(c, Sc("ScGameStartPlay").Byte(0));
-            BotPlays(b, b.Sides[1]);
+            StartTimer(b);
+            AutoPlay(b, b.Sides[1]);
         }
 
         /// <summary>Draws from the deck; an empty deck takes the shuffled discard first.</summary>
@@ -256,6 +276,7 @@ namespace Unlight.StandIn
         string Refusal(Battle b, Side s, int card, int index, int dist, int distIndex)
         {
             if (!b.Playing || s.Ended) return "not in play";
+            if (b.Pick != null) return "a selection is open";
             if (index >= s.Hand.Count || s.Hand[index] != card) return "not in the hand";
             int dropType = CardData(card)?.Int("drop_type") ?? 0;
             if (dist == DistSupply)
@@ -299,9 +320,14 @@ namespace Unlight.StandIn
         void DropCard(Connection c, Args a)
         {
             if (!battles.TryGetValue(c, out var b)) return;
+            Back(b);
             int card = a.Int("card"), index = a.Int("index"), dist = a.Int("dist"), distIndex = a.Int("distIndex");
             string refusal = Refusal(b, b.Me, card, index, dist, distIndex);
-            if (refusal == null) Place(b, b.Me, index, dist, distIndex);
+            if (refusal == null)
+            {
+                Place(b, b.Me, index, dist, distIndex);
+                Power(b, b.Me, card);
+            }
             else
             {
                 Log("drop refused: " + refusal);
@@ -310,48 +336,25 @@ namespace Unlight.StandIn
             Send(c, Sc("ScEntrantUntouchableOffEvent"));
         }
 
-        /// <summary>The bot drops each card where it may: attack cards on a monster, purchase cards on an artifact or its
-        /// supply; then it ends its play.</summary>
-        void BotPlays(Battle b, Side s)
-        {
-            for (int i = s.Hand.Count - 1; i >= 0; i--)
-            {
-                var targets = Enumerable.Range(0, TableSlots).Select(t => (DistTable, t))
-                    .Concat(Enumerable.Range(0, s.Supply.Count).Select(t => (DistSupply, t)))
-                    .Where(t => Refusal(b, s, s.Hand[i], i, t.Item1, t.Item2) == null).ToList();
-                if (targets.Count == 0) continue;
-                var (dist, index) = targets[Random.Shared.Next(targets.Count)];
-                Place(b, s, i, dist, index);
-            }
-            s.Ended = true;
-        }
-
-        /// <summary>CsEntrantOnCancelAction: the player ends their play; once both have, the turn ends.</summary>
+        /// <summary>CsEntrantOnCancelAction: the player ends their play (not while a selection is open); once both have,
+        /// the turn is resolved.</summary>
         void EndPlay(Connection c)
         {
             if (!battles.TryGetValue(c, out var b) || !b.Playing || b.Me.Ended) return;
-            b.Me.Ended = true;
-            Send(c, Sc("ScGameEndPlay"));
-            if (b.Sides.All(s => s.Ended)) EndTurn(b);
+            Back(b);
+            if (b.Pick != null)
+            {
+                Log("end of play refused: a selection is open");
+                return;
+            }
+            EndPlay(b, b.Me);
         }
 
-        /// <summary>The end of a turn: hands and piled cards go to the discard, then the next turn starts (up to the stage's
-        /// last turn). ScEntrantClearHandEvent layout: entrant, hand cards, dropped cards (table piles, then supply piles),
-        /// cards got this turn.</summary>
-        void EndTurn(Battle b)
+        void EndPlay(Battle b, Side s)
         {
-            b.Playing = false;
-            foreach (var s in b.Sides)
-            {
-                var dropped = s.Drops.OrderBy(d => d.Dist).ThenBy(d => d.Index).Select(d => d.Card).ToList();
-                Send(b.Conn, Sc("ScEntrantClearHandEvent").Byte(s.Index).Ints(s.Hand).Ints(dropped).Ints(new int[0]));
-                s.Trash.AddRange(s.Hand);
-                s.Trash.AddRange(dropped);
-                s.Hand.Clear();
-                s.Drops.Clear();
-            }
-            Send(b.Conn, Sc("ScGameFinishTurn"));
-            if (b.MaxTurn == 0 || b.Turn < b.MaxTurn) StartTurn(b);
+            s.Ended = true;
+            if (s.Index == 0) Send(b.Conn, Sc("ScGameEndPlay"));
+            if (b.Sides.All(x => x.Ended)) Resolve(b);
         }
     }
 }

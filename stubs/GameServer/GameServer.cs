@@ -20,6 +20,10 @@ namespace Unlight.StandIn
         public string AccountsFile { get; set; }
         /// <summary>The promotion code the lobby accepts (once per avatar); null accepts none.</summary>
         public string PromoCode { get; set; }
+        /// <summary>How long (seconds) the battle server waits for the player's play before the AI takes over.</summary>
+        public int PlaySeconds { get; set; } = 60;
+        /// <summary>How fast the client's animations run (its time scale): the battle server paces the resolution to them.</summary>
+        public double BattleSpeed { get; set; } = 1;
         public string MasterDataPath { get; set; } = Beside("MasterData");
         public string WwwPath { get; set; } = Beside("www");
         public string DataPath { get; set; } = Beside("data");

@@ -126,7 +126,7 @@ namespace Unlight.StandIn
             var store = Game.Accounts;
             var avatar = new Avatar
             {
-                Id = store.NewId("avatar"), Name = name, Gems = 100, RGems = 10, Exp = 0, Level = 1,
+                Id = store.NewId("avatar"), Name = name, Gems = 100, RGems = 10, Exp = 0, Level = BattleServer.LowestRank,
                 Energy = 5, EnergyMax = 5, RecoveryInterval = 0, RemainTime = 0, DeckInvMax = 9,
             };
             for (int i = 0; i < 5; i++) avatar.Chaosium[i] = StarterChaosium;

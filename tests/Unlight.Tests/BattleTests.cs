@@ -8,9 +8,10 @@ namespace Unlight.Tests
     public class BattleTests
     {
         /// <summary>A casual match from the matching screen, until the first turn's play phase with its hand of five.</summary>
-        static EntrantManager EnterBattle(TestClient client, string name)
+        internal static EntrantManager EnterBattle(TestClient client, string name, System.Action arrange = null)
         {
             var match = MatchTests.OpenMatch(client, name);
+            arrange?.Invoke();
             GameObject.Find("Match/DuelSelectDecks[0]").GetComponent<DuelSelectDeck>().OnClick();
             match.OnButtonCasual();
             client.Until(() => MainController.Instance.State == MainController.SceneState.Battle, "the battle");
@@ -20,23 +21,28 @@ namespace Unlight.Tests
         }
 
         /// <summary>The player may play and holds that many cards (the draw shown).</summary>
-        static bool PlayPhase(TestClient client, int cards)
+        internal static bool PlayPhase(TestClient client, int cards)
         {
             var entrants = TestClient.Find<EntrantManager>();
             return entrants != null && entrants.entrantHand != null && !InputGestureManager.Instance.IsAllOff &&
                 entrants.entrantHand.GetCardCount() == cards && Enumerable.Range(0, cards).All(i => entrants.entrantHand.GetCard(i).IsPickable());
         }
 
-        static Vector2 At(Component c) => EngineHost.ScreenPosition(c.gameObject);
+        internal static Vector2 At(Component c) => EngineHost.ScreenPosition(c.gameObject);
 
         /// <summary>Drags a hand card as a player does: press on the hand's touch area (above the hand), slide along it to the
-        /// card's column, then up onto the target (the card rides a little above the pointer).</summary>
-        static void Drag(TestClient client, EntrantManager entrants, Card card, Vector2 target)
+        /// card's column (the area splits its width, centred on the table, into one column per card), then up onto the
+        /// target (the card rides a little above the pointer).</summary>
+        internal static void Drag(TestClient client, EntrantManager entrants, Card card, Vector2 target)
         {
-            Vector2 area = At(entrants.entrantHand.transform.Find("handTouchArea"));
+            var touchArea = entrants.entrantHand.transform.Find("handTouchArea");
+            client.Until(() => touchArea.gameObject.activeInHierarchy && !InputGestureManager.Instance.IsAllOff, "the hand to be touchable");
+            Vector2 area = At(touchArea);
+            int n = entrants.entrantHand.GetCardCount();
+            float width = Mathf.Min(1f + n * 0.5f, 5f), column = -width / 2 + (card.HolderIndex + 0.5f) * width / n;
             EngineHost.PointerDown(area.x - 250, area.y);
             client.Run(0.1f);
-            EngineHost.PointerMove(At(card).x, area.y);
+            EngineHost.PointerMove(Camera.main.WorldToScreenPoint(new Vector3(column, 0, 0)).x, area.y);
             client.Run(0.3f);
             EngineHost.PointerMove(target.x, target.y - 20);
             client.Run(1f);
@@ -44,7 +50,7 @@ namespace Unlight.Tests
             client.Run(1f);
         }
 
-        static Card HandCard(EntrantManager entrants, bool attack)
+        internal static Card HandCard(EntrantManager entrants, bool attack)
         {
             var hand = entrants.entrantHand;
             return Enumerable.Range(0, hand.GetCardCount()).Select(hand.GetCard).FirstOrDefault(c => attack ? c.IsAttackCard : c.IsPurchaseCard && !c.IsAttackCard);

@@ -51,7 +51,7 @@ namespace Unlight.Tests
             {
                 ToLobby(client, "alpha");
                 Assert.Equal("alpha", Text("Lobby/avatarInfo/Name"));
-                Assert.Equal("1", Text("Lobby/avatarInfo/RankNum"));
+                Assert.Equal("16", Text("Lobby/avatarInfo/RankNum"));
                 Assert.Equal("100", Text("Lobby/avatarInfo/Gems"));
                 Assert.Equal("10", Text("Lobby/avatarInfo/Rgems"));
                 Assert.Equal("リーゼ   Lv.1", Text("Lobby/charaLevels[0]"));

@@ -16,6 +16,11 @@ public class BattleServer : SessionServer, IBattleServer
     private static BattleServer instance;
     private readonly BattleCommand command;
 
+    /// <summary>
+    /// 開いている選択がダイスの選択か (終わりの知らせ ScEntrantFinishTmpAction はどの選択にも来る)
+    /// </summary>
+    private bool selectingDice;
+
     public static new BattleServer Instance
     {
         get { return instance ?? (instance = new BattleServer()); }
@@ -116,6 +121,10 @@ public class BattleServer : SessionServer, IBattleServer
         Game.Instance.GameStart();
     }
 
+    /// <summary>
+    /// 対戦の終わり: [自分の結果 (0:勝ち 1:引き分け 2:負け), 参加者ごと (上位から) に 参加者番号, 勝利点, 得たランクポイント,
+    /// キャラクターID×3, 各キャラクターの得た経験値×3] (BattleResult.GetBeginResultの読む並び、スタンドインサーバも同じ)
+    /// </summary>
     public void ScGameFinish(int[] entrantIndexes)
     {
         BattleController.Instance.BeginResult(entrantIndexes);
@@ -193,6 +202,9 @@ public class BattleServer : SessionServer, IBattleServer
         Game.Instance.Table.UpdateDice(ids, sides);
     }
 
+    /// <summary>
+    /// ダイスの振り直し: ダイスの番号、新しい色 (スタンドインサーバも同じ)
+    /// </summary>
     public void ScTableChangeDiceEvent(int fromIndex, int toIndex)
     {
         Game.Instance.Table.ChangeDice(fromIndex, toIndex);
@@ -203,6 +215,10 @@ public class BattleServer : SessionServer, IBattleServer
         Game.Instance.Table.AddPileCard(tableIndex, entrant);
     }
 
+    /// <summary>
+    /// 場の山の解決: 開始と終了は場の山の番号、カードを開くのは 参加者、カードID、点 (モンスターにはそのカードのダメージ、
+    /// アーティファクトにはその参加者の購買の合計)、場の山の番号 (スタンドインサーバも同じ)
+    /// </summary>
     public void ScTableStartPileCardEvent(int entrant)
     {
         Game.Instance.Table.StartPileCard(entrant);
@@ -218,6 +234,9 @@ public class BattleServer : SessionServer, IBattleServer
         Game.Instance.Table.EndPileCard(entrant);
     }
 
+    /// <summary>
+    /// 場のカードへのダメージ: 誰から (0:参加者の攻撃)、受ける場の番号、攻撃した山の番号、ダメージの種類 (0:攻撃)、ダメージ (スタンドインサーバも同じ)
+    /// </summary>
     public void ScTableDamageCardEvent(int entrant, int cardIndex1, int cardIndex2, int entrant2, int damageValue)
     {
         Game.Instance.Table.DamageCard(cardIndex1, damageValue, entrant2, entrant, cardIndex2);
@@ -241,6 +260,9 @@ public class BattleServer : SessionServer, IBattleServer
         Me.BuryFromDeck(oldCardIds, newCardIds);
     }
 
+    /// <summary>
+    /// カードの効果の選択を始める: 選べるもの (カードID、ダイスの色)、選んでよい数、選ぶべき数、効果 (パワーID) (スタンドインサーバも同じ)
+    /// </summary>
     public void ScEntrantStartCopyFromHandEvent(int[] oldIds, int minTurn, int maxTurn, int resultId)
     {
         Me.StartTmpSelectFromHand(oldIds, minTurn, maxTurn, resultId);
@@ -398,12 +420,24 @@ public class BattleServer : SessionServer, IBattleServer
 
     public void ScEntrantFinishTmpAction(int result)
     {
-        Me.FinishTmpAction();
+        if (selectingDice)
+        {
+            selectingDice = false;
+            Me.FinishTmpDiceAction();
+        }
+        else
+        {
+            Me.FinishTmpAction();
+        }
     }
 
+    /// <summary>
+    /// モンスターを倒した: 参加者、モンスターのカードID、場の番号 (同じモンスターが2体いても分かるように)、得た勝利点 (スタンドインサーバも同じ)
+    /// </summary>
     public void ScEntrantDefeatMonsterEvent(int entrant, int cardId, int artifactId, int score)
     {
-        Me.DefeatMonster(cardId, TableIndex(cardId), entrant == Game.Instance.MyIndex);
+        Game.Instance.Table.ChangeCard(0, artifactId);
+        Me.DefeatMonster(cardId, artifactId, entrant == Game.Instance.MyIndex);
     }
 
     public void ScEntrantFailedDefeatMonsterEvent(int entrant, int cardId, int score)
@@ -411,8 +445,12 @@ public class BattleServer : SessionServer, IBattleServer
         Me.FailedDefeatMonster(cardId, TableIndex(cardId));
     }
 
+    /// <summary>
+    /// アーティファクトの獲得と失敗: 参加者、カードID、場の番号。行動カード (サプライ) は 自分、カードID、サプライの山の番号 (スタンドインサーバも同じ)
+    /// </summary>
     public void ScEntrantGotArtifactEvent(int entrant, int artifactId, int handCoverFlag)
     {
+        Game.Instance.Table.ChangeCard(0, handCoverFlag);
         Me.GotArtifact(artifactId, handCoverFlag, entrant, entrant == Game.Instance.MyIndex);
     }
 
@@ -461,6 +499,9 @@ public class BattleServer : SessionServer, IBattleServer
         Game.Instance.Entrant(entrant).HP = point;
     }
 
+    /// <summary>
+    /// 参加者へのダメージ: 参加者、ダメージ、残りは使わない (スタンドインサーバも同じ)
+    /// </summary>
     public void ScEntrantDamageEvent(int entrant, int pointTable, int pointHand, int pointNextBackAttack, int pointTmpAttack)
     {
         Game.Instance.Entrant(entrant).Damage(pointTable, pointHand, pointNextBackAttack, pointTmpAttack);
@@ -539,6 +580,7 @@ public class BattleServer : SessionServer, IBattleServer
 
     public void ScEntrantStartSelectDiceEvent(int[] oldIds, int minTurn, int maxTurn)
     {
+        selectingDice = true;
         Me.StartSelectDice(oldIds, minTurn, maxTurn);
     }
 
@@ -587,6 +629,9 @@ public class BattleServer : SessionServer, IBattleServer
         Me.DrawCardSet(cardIds);
     }
 
+    /// <summary>
+    /// サプライの次のカード: カードID、サプライの山の番号、価格 (スタンドインサーバも同じ)
+    /// </summary>
     public void ScEntrantDrawSupplyCardEvent(int[] newCardIds, int[] newCardClassIds, int[] newCardPrices)
     {
         Me.DrawSupplyCardSet(newCardIds, newCardClassIds, newCardPrices);
@@ -630,6 +675,9 @@ public class BattleServer : SessionServer, IBattleServer
         ScErrorNo(errorNo);
     }
 
+    /// <summary>
+    /// AIへの交代と戻り: resultは参加者の番号 (スタンドインサーバも同じ。交代するのはこのプレイヤーだけ)
+    /// </summary>
     public void ScToAi(int result)
     {
         BattleController.Instance.PlayerToAI(Game.Instance.MyIndex);

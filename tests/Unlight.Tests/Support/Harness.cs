@@ -17,7 +17,7 @@ namespace Unlight.Tests
         public readonly List<string> Log = new List<string>();
 
         public TestServer(string promoCode = null, string wwwPath = null)
-            : this(Ports(new ServerOptions { AuthPort = 0, LobbyPort = 0, DataPort = 0, MatchPort = 0, BattlePort = 0, HttpPort = 0, PromoCode = promoCode }, wwwPath))
+            : this(Ports(new ServerOptions { AuthPort = 0, LobbyPort = 0, DataPort = 0, MatchPort = 0, BattlePort = 0, HttpPort = 0, PromoCode = promoCode, BattleSpeed = 4 }, wwwPath))
         {
         }
 
