@@ -170,12 +170,30 @@ public class MainController : BaseController
         {
             yield return SceneManager.UnloadSceneAsync(state.ToString());
         }
+        if (next == SceneState.Lobby && !LobbyServer.Instance.Connected)
+        {
+            yield return StartCoroutine(Relogin());
+        }
         state = next;
         yield return SceneManager.LoadSceneAsync(next.ToString(), LoadSceneMode.Additive);
         switching = false;
         if (fadeOut)
         {
             FadeOut();
+        }
+    }
+
+    /// <summary>
+    /// 対戦に入る時に抜けたロビーサーバ (とそれが知らせるデータサーバ) に入り直し、アバターの情報 (対戦の報酬も) が届くのを待つ
+    /// </summary>
+    private IEnumerator Relogin()
+    {
+        var before = Player.Instance.Avatar;
+        LobbyServer.Instance.Connect();
+        LobbyServer.Instance.Negotiation();
+        while (Player.Instance.Avatar == before)
+        {
+            yield return null;
         }
     }
 
