@@ -40,7 +40,7 @@ namespace Unlight.StandIn
                 Send(c, Sc("ScErrorNo").Int(ErrorNotEnough));
                 return;
             }
-            var lot = Game.MasterData.Records("CardParamSet").Where(r => r.Int("kind") == 1).Select(r => r.Int("id")).ToList();
+            var lot = Game.MasterData.Records("CardParamSet").Where(r => r.Int("kind") == 1 && r.Int("charactor_id") != 0).Select(r => r.Int("id")).ToList();
             av.Gems -= price;
             var drawn = Enumerable.Range(0, item.Int("num")).Select(_ => lot[Random.Shared.Next(lot.Count)]).ToList();
             Send(c, Sc("ScUpdateGem").Int(av.Gems));
