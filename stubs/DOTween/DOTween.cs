@@ -268,6 +268,8 @@ namespace DG.Tweening
             Run(local);
         }
 
+        const float Epsilon = 1e-4f;
+
         /// <summary>Runs the items due by that time, in timeline order; items that a callback adds
         /// and that are due already run in the same pass.</summary>
         void Run(float to)
@@ -280,7 +282,7 @@ namespace DG.Tweening
                 foreach (var i in order)
                 {
                     if (!active) return;
-                    if (i.start > to) continue;
+                    if (i.start > to + Epsilon) continue;
                     if (i.callback != null)
                     {
                         if (i.fired) continue;
@@ -289,7 +291,9 @@ namespace DG.Tweening
                     }
                     else if (!i.tween.complete && i.tween.active)
                     {
-                        i.tween.Goto(to - i.start);
+                        // the sum of start and duration may round below the end: an item at its end completes
+                        float local = to - i.start, full = i.tween.FullDuration;
+                        i.tween.Goto(local >= full - Epsilon ? full : local);
                     }
                 }
             } while (items.Count != count);
