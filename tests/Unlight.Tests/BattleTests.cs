@@ -27,11 +27,11 @@ namespace Unlight.Tests
                 entrants.entrantHand.GetCardCount() == cards && Enumerable.Range(0, cards).All(i => entrants.entrantHand.GetCard(i).IsPickable());
         }
 
-        static Vector2 At(Component c) => EngineHost.ScreenPosition(c.gameObject);
+        internal static Vector2 At(Component c) => EngineHost.ScreenPosition(c.gameObject);
 
         /// <summary>Drags a hand card as a player does: press on the hand's touch area (above the hand), slide along it to the
         /// card's column, then up onto the target (the card rides a little above the pointer).</summary>
-        static void Drag(TestClient client, EntrantManager entrants, Card card, Vector2 target)
+        internal static void Drag(TestClient client, EntrantManager entrants, Card card, Vector2 target)
         {
             Vector2 area = At(entrants.entrantHand.transform.Find("handTouchArea"));
             EngineHost.PointerDown(area.x - 250, area.y);

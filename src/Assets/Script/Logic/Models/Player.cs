@@ -248,6 +248,7 @@ namespace Unlight.Models
             state = PlayerState.Start;
             Avatar = null;
             ResistrationInfo = null;
+            StarterDeck = 0;
             notices = new List<NoticeInventory>();
             achievements = new List<AchievementInventory>();
             MatchRoomID = -1;
