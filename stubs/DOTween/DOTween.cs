@@ -268,10 +268,11 @@ namespace DG.Tweening
             Run(local);
         }
 
+        /// <summary>How far (seconds) float rounding of summed start times may put an item's end past its sequence's.</summary>
         const float Epsilon = 1e-4f;
 
-        /// <summary>Runs the items due by that time, in timeline order; items that a callback adds
-        /// and that are due already run in the same pass.</summary>
+        /// <summary>Runs the items due by that time (give or take the rounding), in timeline order; items that a
+        /// callback adds and that are due already run in the same pass.</summary>
         void Run(float to)
         {
             int count;
@@ -291,9 +292,7 @@ namespace DG.Tweening
                     }
                     else if (!i.tween.complete && i.tween.active)
                     {
-                        // the sum of start and duration may round below the end: an item at its end completes
-                        float local = to - i.start, full = i.tween.FullDuration;
-                        i.tween.Goto(local >= full - Epsilon ? full : local);
+                        i.tween.Goto(to - i.start + Epsilon);
                     }
                 }
             } while (items.Count != count);
