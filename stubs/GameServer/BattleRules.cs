@@ -172,7 +172,7 @@ namespace Unlight.StandIn
                 // ScTableChangeDiceEvent layout: the die's index, its new colour
                 foreach (int i in p.Picked)
                 {
-                    b.Dice[i] = Random.Shared.Next(6);
+                    b.Dice[i] = Game.Random.Next(6);
                     Send(c, Sc("ScTableChangeDiceEvent").Byte(i).Byte(b.Dice[i]));
                 }
             }

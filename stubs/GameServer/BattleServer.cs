@@ -132,7 +132,7 @@ namespace Unlight.StandIn
 
         MasterRecord CardData(int id) => Game.MasterData.ById("CardParamSet", id);
 
-        static List<int> Shuffled(IEnumerable<int> cards) => cards.OrderBy(_ => Random.Shared.Next()).ToList();
+        List<int> Shuffled(IEnumerable<int> cards) => cards.OrderBy(_ => Game.Random.Next()).ToList();
 
         // ---- setup ----
 
@@ -236,7 +236,7 @@ namespace Unlight.StandIn
             }
             // ScTableDrawCardsEvent layout: card ids, table slots, boss flags (1: a boss; none here)
             if (ids.Count > 0) Send(c, Sc("ScTableDrawCardsEvent").Ints(ids).Ints(slots).Ints(new int[ids.Count]));
-            b.Dice = Enumerable.Range(0, DiceCount).Select(_ => Random.Shared.Next(6)).ToArray();
+            b.Dice = Enumerable.Range(0, DiceCount).Select(_ => Game.Random.Next(6)).ToArray();
             Send(c, Sc("ScGameOpenCommonDice").Ints(b.Dice));
             foreach (var s in b.Sides)
             {
@@ -247,11 +247,10 @@ namespace Unlight.StandIn
             b.Playing = true;
             Send(c, Sc("ScGameStartPlay").Byte(0));
             StartTimer(b);
-            AutoPlay(b, b.Sides[1]);
         }
 
         /// <summary>Draws from the deck; an empty deck takes the shuffled discard first.</summary>
-        static List<int> Draw(Side s, int n)
+        List<int> Draw(Side s, int n)
         {
             var drawn = new List<int>();
             for (int i = 0; i < n; i++)
@@ -350,11 +349,14 @@ namespace Unlight.StandIn
             EndPlay(b, b.Me);
         }
 
+        /// <summary>An entrant ends their play. The bot plays once the player has ended theirs (its drops then come after the
+        /// player's, never while the client is still taking the player's drop in).</summary>
         void EndPlay(Battle b, Side s)
         {
             s.Ended = true;
             if (s.Index == 0) Send(b.Conn, Sc("ScGameEndPlay"));
-            if (b.Sides.All(x => x.Ended)) Resolve(b);
+            if (s.Index == 0 && !b.Sides[1].Ended) AutoPlay(b, b.Sides[1]);
+            else if (b.Sides.All(x => x.Ended)) Resolve(b);
         }
     }
 }

@@ -24,6 +24,8 @@ namespace Unlight.StandIn
         public int PlaySeconds { get; set; } = 60;
         /// <summary>How fast the client's animations run (its time scale): the battle server paces the resolution to them.</summary>
         public double BattleSpeed { get; set; } = 1;
+        /// <summary>Not 0: the bots and battles draw from a random sequence of this seed (the same plays give the same battle).</summary>
+        public int Seed { get; set; }
         public string MasterDataPath { get; set; } = Beside("MasterData");
         public string WwwPath { get; set; } = Beside("www");
         public string DataPath { get; set; } = Beside("data");
@@ -52,6 +54,9 @@ namespace Unlight.StandIn
         public event Action<string> Logged;
 
         public ServerOptions Options { get; }
+        Random random;
+        /// <summary>The random numbers of the bots and battles (of Options.Seed when set before the first use).</summary>
+        public Random Random => random ??= Options.Seed != 0 ? new Random(Options.Seed) : Random.Shared;
         public string Host => Options.Host;
         public int AuthPort => Options.AuthPort;
         public int LobbyPort => Options.LobbyPort;

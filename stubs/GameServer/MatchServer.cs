@@ -63,7 +63,7 @@ namespace Unlight.StandIn
         void Pair(Connection c, Room wish)
         {
             waiting.Remove(c);
-            var bot = Game.Rooms.NewBot(Game.MasterData, Game.StarterDecks, wish.Account.Avatar.Level);
+            var bot = Game.Rooms.NewBot(Game.MasterData, Game.StarterDecks, wish.Account.Avatar.Level, Game.Random);
             var room = Game.Rooms.Add(wish.Account, wish.Deck, bot, wish.StageId, wish.Type);
             Log("room " + room.Id + ": " + wish.Account.Avatar.Name + " against " + bot.Name + " on stage " + room.StageId);
             Send(c, Sc("ScOtherAvatarInfo").Int(bot.Id).String(bot.Name).Int(bot.Level).String(string.Join(",", bot.PartIds)));

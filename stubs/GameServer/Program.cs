@@ -6,7 +6,7 @@ namespace Unlight.StandIn
 {
     public static class Program
     {
-        const string Usage = "usage: GameServer [--host H] [--auth N] [--lobby N] [--data N] [--match N] [--battle N] [--http N] [--accounts FILE] [--promo CODE] [--play SECONDS] [--battle-speed N]";
+        const string Usage = "usage: GameServer [--host H] [--auth N] [--lobby N] [--data N] [--match N] [--battle N] [--http N] [--accounts FILE] [--promo CODE] [--play SECONDS] [--battle-speed N] [--seed N]";
 
         public static int Main(string[] args)
         {
@@ -31,6 +31,7 @@ namespace Unlight.StandIn
                         case "--accounts": options.AccountsFile = value; break;
                         case "--promo": options.PromoCode = value; break;
                         case "--play": options.PlaySeconds = Port(value); break;
+                        case "--seed": options.Seed = int.Parse(value); break;
                         case "--battle-speed": options.BattleSpeed = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture); break;
                         default: throw new ArgumentException("unknown option " + name);
                     }

@@ -45,14 +45,14 @@ namespace Unlight.StandIn
         public Bot FindBot(int id) => bots.TryGetValue(id, out var b) ? b : null;
 
         /// <summary>A new bot of that level: one random part of each part type, a random starter deck.</summary>
-        public Bot NewBot(MasterData data, List<StarterDeck> decks, int level)
+        public Bot NewBot(MasterData data, List<StarterDeck> decks, int level, Random random)
         {
             int n = ++lastBot;
-            var bot = new Bot { Id = BotIds + n, Name = "Bot" + n, Level = level, Deck = decks[Random.Shared.Next(decks.Count)] };
+            var bot = new Bot { Id = BotIds + n, Name = "Bot" + n, Level = level, Deck = decks[random.Next(decks.Count)] };
             foreach (var type in data.Records("AvatarPartParamSet").GroupBy(p => p.Int("parts_type")).OrderBy(g => g.Key))
             {
                 var list = type.ToList();
-                bot.PartIds.Add(list[Random.Shared.Next(list.Count)].Int("id"));
+                bot.PartIds.Add(list[random.Next(list.Count)].Int("id"));
             }
             bots[bot.Id] = bot;
             return bot;

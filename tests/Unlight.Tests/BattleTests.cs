@@ -50,10 +50,11 @@ namespace Unlight.Tests
             client.Run(1f);
         }
 
+        /// <summary>A hand card of that kind without a power (a power opens a selection first).</summary>
         internal static Card HandCard(EntrantManager entrants, bool attack)
         {
             var hand = entrants.entrantHand;
-            return Enumerable.Range(0, hand.GetCardCount()).Select(hand.GetCard).FirstOrDefault(c => attack ? c.IsAttackCard : c.IsPurchaseCard && !c.IsAttackCard);
+            return Enumerable.Range(0, hand.GetCardCount()).Select(hand.GetCard).FirstOrDefault(c => c.CardData.PowerID == 0 && (attack ? c.IsAttackCard : c.IsPurchaseCard && !c.IsAttackCard));
         }
 
         [Fact]
@@ -78,12 +79,16 @@ namespace Unlight.Tests
             }
         }
     
-        static string Text(Component c, string child) => c.transform.Find(child).GetComponent<TMPro.TMP_Text>().text;
+        internal static string Text(Component c, string child) => c.transform.Find(child).GetComponent<TMPro.TMP_Text>().text;
 
-        static void EndTurn(TestClient client, int turn)
+        /// <summary>Ends the play and waits for the next turn's play phase; false when the game ended instead (the result shows).</summary>
+        internal static bool EndTurn(TestClient client, int turn)
         {
+            // the button does nothing while the hand is untouchable (a drop still waiting for the server's answer)
+            client.Until(() => !InputGestureManager.Instance.IsAllOff, "the end of the turn to be allowed");
             TestClient.Find<EntrantUI>().OnPlayerTurnEnd();
-            client.Until(() => Text(TestClient.Find<EntrantUI>(), "turnSign") == turn.ToString() && PlayPhase(client, 5), "turn " + turn, 60f);
+            client.Until(() => TestClient.Active("result") || Text(TestClient.Find<EntrantUI>(), "turnSign") == turn.ToString() && PlayPhase(client, 5), "turn " + turn, 120f);
+            return !TestClient.Active("result");
         }
 
         [Fact]
@@ -92,6 +97,8 @@ namespace Unlight.Tests
             using (var server = new TestServer())
             using (var client = new TestClient(server))
             {
+                // a seeded deal: the table and hands this test needs come before the stage's last turn
+                server.Server.Options.Seed = 1;
                 var entrants = EnterBattle(client, "dropper");
                 var table = entrants.Entrant.GetTable();
                 var supply = entrants.entrantSupply;
@@ -126,7 +133,7 @@ namespace Unlight.Tests
                         client.Until(() => top.LeftPrice == System.Math.Max(0, left), "the supply card's price left");
                         bought = true;
                     }
-                    var attackOnly = Enumerable.Range(0, entrants.entrantHand.GetCardCount()).Select(entrants.entrantHand.GetCard).FirstOrDefault(c => !c.IsPurchaseCard);
+                    var attackOnly = Enumerable.Range(0, entrants.entrantHand.GetCardCount()).Select(entrants.entrantHand.GetCard).FirstOrDefault(c => !c.IsPurchaseCard && c.CardData.PowerID == 0);
                     if (!refused && attackOnly != null && slot(false) >= 0)
                     {
                         int count = entrants.entrantHand.GetCardCount();
