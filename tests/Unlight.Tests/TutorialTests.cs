@@ -150,6 +150,7 @@ namespace Unlight.Tests
                 client.Until(() => MainController.Instance.State == MainController.SceneState.Lobby && TestClient.Find<LobbyController>() != null, "the lobby");
                 var name = GameObject.Find("Lobby/avatarInfo/Name");
                 client.Until(() => (name.GetComponent<Text>()?.text ?? name.GetComponent<TMPro.TMP_Text>().text) == "learner", "the avatar's name in the lobby");
+                client.Run(1f); // the picture's capture starts a little after the name shows (as in RegisterAvatar)
                 client.Until(() => !MergeUI.Instance.IsBusy, "the lobby's avatar picture");
                 LobbyController.Instance.GoToDeckSelect();
                 client.Until(() => TestClient.Find<DeckSelectController>() != null && TestClient.Active("DeckSelectDecks[0]/deckName"), "the deck list");
