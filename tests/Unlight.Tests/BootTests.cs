@@ -61,11 +61,15 @@ namespace Unlight.Tests
             using (var client = new TestClient(ports))
             {
                 client.Until(() => TestClient.Find<RestartController>() != null, "the restart screen when no server answers");
+                var first = TestClient.Find<RestartController>();
+                first.Touch();
+                client.Until(() => TestClient.Find<RestartController>() != null && TestClient.Find<RestartController>() != first, "the restart screen again while the server is still down");
                 server = new TestServer(ports.Server.Options);
                 client.Run(1f);
                 TestClient.Find<RestartController>().Touch();
                 client.Until(() => TestClient.Find<TitleController>() != null && Player.Instance.GetState() == PlayerState.AvatarRegister, "the title after signing in again");
                 Assert.Null(TestClient.Find<RestartController>());
+                client.Until(() => client.Logged("Sound: BGM,Title,playing"), "the title's music from the bundles the boot could not fetch");
             }
             server.Dispose();
         }

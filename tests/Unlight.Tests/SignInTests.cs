@@ -102,6 +102,36 @@ namespace Unlight.Tests
         }
 
         [Fact]
+        public void ATransferCodeAcceptedInRegisterSignsInAsThatAccountBackOnTheTitle()
+        {
+            using (var server = new TestServer())
+            {
+                string code;
+                using (var first = new TestClient(server))
+                {
+                    first.RegisterAvatar("alpha");
+                    var option = TestClient.Find<OptionManager>();
+                    option.OpenOption();
+                    option.GetTransCode();
+                    first.Until(() => option.TransCode.Length == 10, "the transfer code");
+                    code = option.TransCode;
+                }
+                using (var client = new TestClient(server))
+                {
+                    var register = OpenRegister(client);
+                    EngineHost.TypeInto(GameObject.Find("Register/transCode"), code);
+                    register.OKTransCode();
+                    client.Until(() => client.Logged("同期コード認証しました"), "the accepted code");
+                    TestClient.Find<Alerter>().OnOK();
+                    client.Until(() => TestClient.Find<TitleController>() != null && Player.Instance.GetState() == PlayerState.AvatarReady, "the title, signed in as the code's account");
+                    TestClient.Find<TitleController>().Touch();
+                    client.Until(() => MainController.Instance.State == MainController.SceneState.Lobby, "the lobby");
+                    Assert.Equal("alpha", Player.Instance.Avatar.Name);
+                }
+            }
+        }
+
+        [Fact]
         public void TheSecondStartGoesFromTheTitleToTheLobby()
         {
             using (var server = new TestServer())
@@ -141,15 +171,17 @@ namespace Unlight.Tests
         }
 
         [Fact]
-        public void ALostConnectionLeadsToTheRestartScreen()
+        public void ALostConnectionLeadsToTheRestartScreenOnce()
         {
             using (var server = new TestServer())
             using (var client = new TestClient(server))
             {
-                SignedIn(client, PlayerState.AvatarRegister);
-                client.Until(() => TestClient.Find<TitleController>() != null, "the title");
+                client.RegisterAvatar("lost");
                 server.Dispose();
                 client.Until(() => TestClient.Find<RestartController>() != null, "the restart screen");
+                client.Run(2f);
+                Assert.True(client.Logged("SocketClose,Data"));
+                Assert.False(client.Logged("SwitchState,Restart,->,Restart"), "the restart screen loaded once for the lobby's and the data server's close");
             }
         }
     }

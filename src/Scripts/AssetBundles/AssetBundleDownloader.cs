@@ -12,6 +12,12 @@ public class AssetBundleDownloader : MonoBehaviour
 	private List<ABHashSet> SoundABList = new List<ABHashSet>();
 	private List<ABHashSet> SpriteABList = new List<ABHashSet>();
 	private List<ABHashSet> AvatarPartsABList = new List<ABHashSet>();
+
+	// 起動時のダウンロードでアセットバンドルの一覧が取れたか
+	public bool HasBundles
+	{
+		get { return SoundABList.Count + SpriteABList.Count + AvatarPartsABList.Count != 0; }
+	}
 	
 	public IEnumerator AssetsDownLoad(Loading loading)
 	{

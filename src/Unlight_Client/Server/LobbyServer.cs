@@ -183,6 +183,7 @@ public class LobbyServer : SessionServer
         if (RegisterController.Instance != null)
         {
             RegisterController.Instance.TransitionCodeOk(pass, name);
+            MainController.Instance.Restart();
         }
         else if (MainController.Instance.TransitionCodeOption != null)
         {

@@ -52,7 +52,9 @@ public class MainController : BaseController
     private Loading loading;
 
     private SceneState state = SceneState.Start;
+    private SceneState target = SceneState.Start;
     private bool switching;
+    private bool restart;
     private string lastCommand = string.Empty;
     private Settings settings;
     private OptionManager optionManager;
@@ -116,10 +118,15 @@ public class MainController : BaseController
     /// </summary>
     private IEnumerator Boot()
     {
-        yield return StartCoroutine(GetComponent<AssetBundleDownloader>().AssetsDownLoad(loading));
-        ConstLoader.Load();
+        yield return StartCoroutine(LoadAssets());
         SwitchState(SceneState.Title, true);
         SignIn();
+    }
+
+    private IEnumerator LoadAssets()
+    {
+        yield return StartCoroutine(GetComponent<AssetBundleDownloader>().AssetsDownLoad(loading));
+        ConstLoader.Load();
     }
 
     /// <summary>
@@ -153,6 +160,7 @@ public class MainController : BaseController
     /// </summary>
     public void SwitchState(SceneState next, bool fadeOut = true)
     {
+        target = next;
         StartCoroutine(Switch(next, fadeOut));
     }
 
@@ -173,6 +181,10 @@ public class MainController : BaseController
         if (next == SceneState.Lobby && !LobbyServer.Instance.Connected)
         {
             yield return StartCoroutine(Relogin());
+        }
+        if (next == SceneState.Title && restart)
+        {
+            yield return StartCoroutine(Reboot());
         }
         state = next;
         yield return SceneManager.LoadSceneAsync(next.ToString(), LoadSceneMode.Additive);
@@ -243,7 +255,7 @@ public class MainController : BaseController
     public void SocketClose(string serverName)
     {
         Debugger.LogAlert("SocketClose", serverName, "last command", lastCommand);
-        if (state != SceneState.Restart)
+        if (target != SceneState.Restart)
         {
             SwitchState(SceneState.Restart, true);
         }
@@ -255,14 +267,27 @@ public class MainController : BaseController
     }
 
     /// <summary>
-    /// 接続を閉じ、モデルを初期化して、サインインし直す
+    /// 次にタイトルへ移る時に、接続を閉じ、モデルを初期化して、サインインし直す (保存されたアカウントで)
     /// </summary>
     public void Restart()
     {
+        restart = true;
+    }
+
+    /// <summary>
+    /// 起動時にアセットが取れていなければ取り直してからサインインする (失敗すればタイトルの後にリスタート画面)
+    /// </summary>
+    private IEnumerator Reboot()
+    {
+        restart = false;
         AuthServer.Instance.Close();
         LobbyServer.Instance.Close();
         DataServer.Instance.Close();
         ResetModels();
+        if (!GetComponent<AssetBundleDownloader>().HasBundles)
+        {
+            yield return StartCoroutine(LoadAssets());
+        }
         SignIn();
     }
 
