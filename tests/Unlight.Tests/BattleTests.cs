@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Unlight.Models;
 using UnityEngine;
 using Xunit;
@@ -79,6 +81,36 @@ namespace Unlight.Tests
             }
         }
     
+        [Fact]
+        public void TheDecksCharactersSpeakAtThePlayPhaseAndOnTheBattlesEvents()
+        {
+            using (var server = new TestServer())
+            using (var client = new TestClient(server))
+            {
+                server.Server.Options.Seed = 8;
+                // the lines spoken lately are kept as long as the game runs (here: the other tests' battles); a new start has none
+                ((List<Talk>)typeof(TalkKindSet).GetField("__history", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+                var entrants = EnterBattle(client, "talker");
+                var lines = JsonUtility.FromJson<TalkParamSet>(Resources.Load<TextAsset>("MasterData/TalkParamSet").text).Array
+                    .Where(t => Player.Instance.CurrentSupplyCharaIDs.Contains(t.character_id)).ToList();
+                var talk = TestClient.Find<CharaTalk>();
+                client.Until(() => talk.Text.text.Length > 0, "a line at the play phase's start");
+                string first = talk.Text.text;
+                Assert.Equal(9, lines.Single(t => t.content == first).kind);
+                for (int turn = 2; talk.Text.text == first; turn++)
+                {
+                    var table = entrants.Entrant.GetTable();
+                    var monster = Enumerable.Range(0, 4).Where(i => table.GetFigure(i) != null && table.GetFigure(i).IsMonster).Select(table.GetCard).OrderBy(c => c.CardData.HP).FirstOrDefault();
+                    var hand = entrants.entrantHand;
+                    var swords = Enumerable.Range(0, hand.GetCardCount()).Select(hand.GetCard).Where(c => c.IsAttackCard && c.CardData.PowerID == 0).ToList();
+                    if (monster != null) foreach (var sword in swords) Drag(client, entrants, sword, At(monster));
+                    Assert.True(EndTurn(client, turn), "a line on an event of the battle before its end");
+                }
+                Assert.NotEqual(9, lines.Single(t => t.content == talk.Text.text).kind);
+                Assert.Empty(EngineHost.Exceptions);
+            }
+        }
+
         internal static string Text(Component c, string child) => c.transform.Find(child).GetComponent<TMPro.TMP_Text>().text;
 
         /// <summary>Ends the play and waits for the next turn's play phase; false when the game ended instead (the result shows).</summary>

@@ -46,7 +46,6 @@ public class ConstLoader : MonoBehaviour
         Power.InitData(Read<PowerParam>("PowerParamSet"));
         Stage.InitData(Read<StageParam>("StageParamSet"));
         Talk.InitData(Read<TalkParam>("TalkParamSet"));
-        Item.InitData(Read<ItemParam>("ItemParamSet"));
         Library.InitData(Read<LibraryParam>("LibraryParamSet"));
         Notice.InitData(Read<NoticeParam>("NoticeParamSet"));
         Achievement.InitData(Read<AchievementParam>("AchievementParamSet"));

@@ -662,8 +662,7 @@ public class TutorialServer : BattleServer
     {
         Logging("CsBattleOk");
         view = GameObject.Find("Entrants").GetComponent<EntrantManager>().Entrant;
-        talk = UnityEngine.Object.Instantiate(Resources.Load<CharaTalk>("Prefabs/CharaTalk"));
-        talk.transform.SetParent(GameObject.Find("MainCanvas").transform, false);
+        talk = GameObject.Find("CharaTalk").GetComponent<CharaTalk>();
         talk.TapBtn.GetComponent<Button>().onClick.AddListener(OnTap);
         info = talk.transform.Find("TutorialInfo").gameObject;
         Game.Instance.GameStart();
