@@ -146,7 +146,7 @@ public class ResultPointGauge
         int startExp = this.oldExp;
         if (this.addExp >= 0)
         {
-            while (newLv < Const.CharaLevelExpTable.Length && Const.CharaLevelExpTable[newLv] <= endExp)
+            while (newLv < Const.CharaLevelExpTable.Length - 1 && Const.CharaLevelExpTable[newLv] <= endExp)
             {
                 float startRate = this.GetCharaLVGaugeRate(newLv, startExp);
                 float endRate = 1f;
@@ -168,7 +168,7 @@ public class ResultPointGauge
         }
         else
         {
-            while (newLv < Const.CharaLevelExpTable.Length && endExp <= 0)
+            while (newLv > 0 && newLv < Const.CharaLevelExpTable.Length && endExp < 0)
             {
                 endExp += Const.CharaLevelExpTable[newLv];
                 newLv--;

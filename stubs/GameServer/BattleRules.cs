@@ -477,7 +477,7 @@ namespace Unlight.StandIn
                 var cl = av.Charas.Find(x => x.CharaId == chara);
                 if (cl == null) av.Charas.Add(cl = new CharaLevel { CharaId = chara, Level = 1, StoryNum = 1 });
                 cl.Points += CharaExp[mine];
-                while (cl.Level < CharaLevelExp.Length && CharaLevelExp[cl.Level] <= cl.Points) cl.Points -= CharaLevelExp[cl.Level++];
+                while (cl.Level < CharaLevelExp.Length - 1 && CharaLevelExp[cl.Level] <= cl.Points) cl.Points -= CharaLevelExp[cl.Level++];
             }
             av.Exp += RankGain[mine];
             while (av.Exp >= 0 && av.Level > 1 && RankPoints[av.Level] <= av.Exp) av.Exp -= RankPoints[av.Level--];
