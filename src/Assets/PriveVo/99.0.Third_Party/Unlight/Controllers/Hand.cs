@@ -866,6 +866,10 @@ public class Hand : MonoBehaviour
     public void SelectTmpCardSuccess(int cardID, int index)
     {
         cardSelector.SelectTmpCardSuccess(cardID, index);
+        if (index >= 0 && index < selectedCardFlagList.Count)
+        {
+            selectedCardFlagList[index] = true;
+        }
     }
     public void SelectTmpCardFailure(int cardID, int index)
     {
@@ -874,6 +878,10 @@ public class Hand : MonoBehaviour
     public void ClearTmpCardSuccess(int cardID, int index)
     {
         cardSelector.ClearTmpCardSuccess(cardID, index);
+        if (index >= 0 && index < selectedCardFlagList.Count)
+        {
+            selectedCardFlagList[index] = false;
+        }
     }
     public void ClearTmpCardFailure(int cardID, int index)
     {
