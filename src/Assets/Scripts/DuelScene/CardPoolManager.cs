@@ -84,7 +84,8 @@ public class CardPoolManager : MonoBehaviour
 	private static CardPoolManager GetInstance()
 	{
 		GameObject go = GameObject.Find("CardPool") ?? new GameObject("CardPool");
-		CardPoolManager manager = go.GetComponent<CardPoolManager>() ?? go.AddComponent<CardPoolManager>();
+		CardPoolManager manager = go.GetComponent<CardPoolManager>();
+		if (manager == null) manager = go.AddComponent<CardPoolManager>();
 		go.SetActive(false);
 		return manager;
 	}
