@@ -106,6 +106,7 @@ public class Dice : MonoBehaviour, IInputGesture
         transform.localPosition = start;
         int randColor = (int)Mathf.Repeat((float)color + 3f, 6f);
         SetFrontFaceColor(randColor);
+        Color = color;
         transform.eulerAngles = new Vector3(UnityEngine.Random.value * 3600f, UnityEngine.Random.value * 3600f, UnityEngine.Random.value * 3600f);
         gameObject.SetActive(true);
 
