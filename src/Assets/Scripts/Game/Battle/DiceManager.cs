@@ -205,6 +205,8 @@ public class DiceManager : MonoBehaviour
 		diceList.Clear();
 		if (colorsArray.Length <= 0)
 		{
+			sequence.Append(GetHideDiceTween());
+			BattleController.Instance.AddTween(sequence);
 			return;
 		}
 		List<DiceInfo> dil = genDicesInfo(colorsArray);
