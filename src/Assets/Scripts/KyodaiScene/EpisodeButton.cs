@@ -87,6 +87,8 @@ public class EpisodeButton : BaseController {
         if ( StoryOn() )
         {
             Content.SetActive(true);
+            CircleImage.color = Color.white;
+            CircleImage.GetComponent<Button>().enabled = true;
             Name.text = name;
             if( alreadyOn )
             {
