@@ -138,6 +138,7 @@ namespace Unlight.Models
 
 		private void setTresure(string tCode)
 		{
+			treasures.Clear();
 			string[] temp = treasureCode.Split('|');
 			for (int i = 0; i < temp.Length; i++) 
 			{
