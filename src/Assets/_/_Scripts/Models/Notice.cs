@@ -90,6 +90,7 @@ namespace Unlight.Models
 
         private void SetNoticeTreasures(string args)
         {
+            noticeTreasures.Clear();
             string[] treasureArgsList = args.Split('|');
             for (int i = 0; i < treasureArgsList.Length; i++)
             {
