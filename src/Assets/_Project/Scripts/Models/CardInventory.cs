@@ -96,7 +96,7 @@ namespace Unlight.Models
                     if (card.Id == 0) { break; }
                     List<CardInventory> list = myCards2.Find(kv => kv.Key == card.Id).Value;
 
-                    if (list.Count > 0)
+                    if (list != null && list.Count > 0)
                     {
                         CardInventory cInv = list[0];
                         list.RemoveAt(0);
