@@ -169,10 +169,12 @@ public class AvatarImage : MonoBehaviour
 	{
 		avatarView.gameObject.SetActive(false);
 		CreateAvatarMergeImage();
+		var view = avatarView;
+		var mergeImage = avatarMergeImage;
 		//結合対象
-		var c = avatarMergeImage.color;
+		var c = mergeImage.color;
 		c.a = 0;
-		avatarMergeImage.color = c;
+		mergeImage.color = c;
 		yield return 0;
 
 		while (MergeUI.Instance.IsBusy)
@@ -180,24 +182,25 @@ public class AvatarImage : MonoBehaviour
 			//暇になるまで待つ
 			yield return 0;
 		}
+		if (view == null || mergeImage == null) yield break;
 		//サイズ調整
-		var pos = avatarView.transform.localPosition;
+		var pos = view.transform.localPosition;
 
 		MergeUI.Instance.SetTextureSize(600);
 		//キャプチャ開始
-		yield return StartCoroutine(MergeUI.Instance.UICapture(avatarView.gameObject));
+		yield return StartCoroutine(MergeUI.Instance.UICapture(view.gameObject));
 		yield return 0;
 
 		//MergeUI.Instance用のアバターを破棄
-		Destroy(avatarView.gameObject);
-		avatarView = null;
+		Destroy(view.gameObject);
+		if (avatarView == view) avatarView = null;
 
 		//キャプチャ結果取得
-		avatarMergeImage.sprite = MergeUI.Instance.GetSprite();
-		avatarMergeImage.SetNativeSize();
+		mergeImage.sprite = MergeUI.Instance.GetSprite();
+		mergeImage.SetNativeSize();
 		//それに応じて座標を調整
-		avatarMergeImage.transform.localPosition = pos;
-		avatarMergeImage.transform.localScale = Vector3.one;
+		mergeImage.transform.localPosition = pos;
+		mergeImage.transform.localScale = Vector3.one;
 
 		c.a = 1;
 
@@ -205,14 +208,14 @@ public class AvatarImage : MonoBehaviour
 		{
 			//UI上で表示してるのでワールド座標上での表示に使うものを生成
 			//結合したイメージをスプライトレンダラにして表示
-			var renderer = avatarMergeImage.gameObject.AddComponent<SpriteRenderer>();
-			renderer.sprite = avatarMergeImage.sprite;
-			avatarMergeImage.enabled = false;
+			var renderer = mergeImage.gameObject.AddComponent<SpriteRenderer>();
+			renderer.sprite = mergeImage.sprite;
+			mergeImage.enabled = false;
 			renderer.DOColor(c, 0.2f);
 		}
 		else
 		{
-			avatarMergeImage.DOColor(c, 0.2f);
+			mergeImage.DOColor(c, 0.2f);
 		}
 
 		ok = true;
