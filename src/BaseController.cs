@@ -13,6 +13,8 @@ public class BaseController : MonoBehaviour {
 	protected Sequence mainSequence;
 	public Transform trans;
 	private bool isPause = false;
+	private bool commandQueued = false;
+	private bool pauseCommandQueued = false;
 
 	public UnlightCommand Commands = new UnlightCommand();
 	public UnlightCommand PauseCommands = new UnlightCommand();
@@ -46,13 +48,14 @@ public class BaseController : MonoBehaviour {
 
 	public void Update() {
 		if (isPause) {
-			if (PauseCommands.Count != 0) {
+			if (PauseCommands.Count != 0 && !(pauseCommandQueued && mainSequence != null && mainSequence.IsActive())) {
 				if (mainSequence != null) {
 					if (!mainSequence.IsActive()) {
 						//無効だったら破棄して作り直す
 						mainSequence = DOTween.Sequence();
 					}
 
+					pauseCommandQueued = true;
 					mainSequence.AppendCallback(DoPauseCommand);
 				} else {
 					//無かったら即実行
@@ -60,13 +63,14 @@ public class BaseController : MonoBehaviour {
 				}
 			}
 		} else {
-			if (Commands.Count != 0) {
+			if (Commands.Count != 0 && !(commandQueued && mainSequence != null && mainSequence.IsActive())) {
 				if (mainSequence != null) {
 					if (!mainSequence.IsActive()) {
 						//無効だったら破棄して作り直す
 						mainSequence = DOTween.Sequence();
 					}
 
+					commandQueued = true;
 					mainSequence.AppendCallback(DoCommand);
 				} else {
 					//無かったら即実行
@@ -192,6 +196,7 @@ public class BaseController : MonoBehaviour {
 	}
 
 	protected void DoPauseCommand() {
+		pauseCommandQueued = false;
 		var command = PauseCommands.Commands[0];
 		PauseCommands.Commands.RemoveAt(0);
 		if(command != null) {
@@ -200,6 +205,7 @@ public class BaseController : MonoBehaviour {
 	}
 
 	protected void DoCommand() {
+		commandQueued = false;
 		var command = Commands.Commands[0];
 		Commands.Commands.RemoveAt(0);
 		if(command != null) {

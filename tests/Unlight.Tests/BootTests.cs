@@ -33,6 +33,7 @@ namespace Unlight.Tests
                 Assert.Equal(4, order.Count);
                 c.SetPause(false);
                 client.Until(() => order.Count == 5, "the command held by the pause");
+                Assert.False(client.Logged("DOTween callback error"));
             }
         }
 
