@@ -174,6 +174,24 @@ public class AssetBundleDownloader : MonoBehaviour
 		}
 	}
 
+	private IEnumerator LoadSpriteBundle(DownloadHandlerAssetBundle dhab, string path, List<Sprite> SpriteList)
+	{
+		if (dhab == null || dhab.assetBundle == null)
+		{
+			yield break;
+		}
+		AssetBundleRequest abr = dhab.assetBundle.LoadAssetWithSubAssetsAsync(path);
+		while (!abr.isDone)
+		{
+			yield return 0;
+		}
+		foreach (Object o in abr.allAssets)
+		{
+			setObj(o,SpriteList);
+		}
+		dhab.assetBundle.Unload(false);
+	}
+
 	IEnumerator LoadSprite()
 	{
 		List<Sprite>SpriteList = new List<Sprite>();
@@ -313,6 +331,17 @@ public class AssetBundleDownloader : MonoBehaviour
 				dhab6.assetBundle.Unload(false);
 				dhab7.assetBundle.Unload(false);
 				dhab8.assetBundle.Unload(false);
+			}
+			else
+			{
+				yield return StartCoroutine(LoadSpriteBundle(dhab1, SpriteABList[i].path, SpriteList));
+				yield return StartCoroutine(LoadSpriteBundle(dhab2, SpriteABList[i+1].path, SpriteList));
+				yield return StartCoroutine(LoadSpriteBundle(dhab3, SpriteABList[i+2].path, SpriteList));
+				yield return StartCoroutine(LoadSpriteBundle(dhab4, SpriteABList[i+3].path, SpriteList));
+				yield return StartCoroutine(LoadSpriteBundle(dhab5, SpriteABList[i+4].path, SpriteList));
+				yield return StartCoroutine(LoadSpriteBundle(dhab6, SpriteABList[i+5].path, SpriteList));
+				yield return StartCoroutine(LoadSpriteBundle(dhab7, SpriteABList[i+6].path, SpriteList));
+				yield return StartCoroutine(LoadSpriteBundle(dhab8, SpriteABList[i+7].path, SpriteList));
 			}
 			
 			i+=8;
