@@ -178,7 +178,7 @@ public class DeckBuilder : MonoBehaviour
     private void UpdateTiles()
     {
         var content = Content.transform;
-        foreach (Transform child in content)
+        foreach (Transform child in content.Cast<Transform>().ToList())
         {
             Destroy(child.gameObject);
             child.SetParent(null);
