@@ -1063,7 +1063,7 @@ namespace Unlight.Models
 		public int ActionPoint
 		{
 			get { return actionPoint; }
-			set { actionPoint = value; }
+			set { actionPoint = value; DispatchEvent(UpdateActionPointEvent); }
 		}
 
 		/// <summary>
