@@ -663,6 +663,7 @@ public class Table : MonoBehaviour
     {
         for (int i = 0; i < cardList.Count; i++)
         {
+            if (cardList[i] == null) continue;
             cardList[i].SetBasePosition();
         }
     }
@@ -671,6 +672,7 @@ public class Table : MonoBehaviour
     {
         for (int i = 0; i < cardList.Count; i++)
         {
+            if (cardList[i] == null) continue;
             cardList[i].OnGesture();
         }
     }
@@ -679,6 +681,7 @@ public class Table : MonoBehaviour
     {
         for (int i = 0; i < cardList.Count; i++)
         {
+            if (cardList[i] == null) continue;
             cardList[i].OffGesture();
             cardList[i].GestureUpHandler();
         }
