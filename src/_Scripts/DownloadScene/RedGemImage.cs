@@ -20,6 +20,10 @@ public class RedGemImage : MonoBehaviour
 
     public void OnEnable()
     {
+        if (Player.Instance.GetState() != PlayerState.AvatarReady)
+        {
+            return;
+        }
         Unlight.Models.Player.Instance.Avatar.UpdateRedGemEvent += UpdateRedGemEventHandler;
         SetGems(Player.Instance.Avatar.RGems);
     }
