@@ -291,8 +291,8 @@ public class AvatarImage : MonoBehaviour
 
 	Texture2D resizeTexture(Texture2D src, float sf)
 	{
-		int width = (int)((float)src.width * sf);
-		int height = (int)((float)src.height * sf);
+		int width = (int)(src.width * sf);
+		int height = (int)(src.height * sf);
 		Texture2D newTexture = new Texture2D(width, height, src.format, false);
 		float i = 1.0f / width;
 		float j = 1.0f / height;

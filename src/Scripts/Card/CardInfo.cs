@@ -55,8 +55,8 @@ public class CardInfo : MonoBehaviour
 		// 無色カードの場合
 		if (card.CardData.Color == 0)
 		{
-			decompositionNum = (int)(decompositionNum / 5);
-			compositionNum = (int)(compositionNum / 5);
+			decompositionNum = decompositionNum / 5;
+			compositionNum = compositionNum / 5;
 			foreach (var fragment in DecompositionFragments)
 			{
 				fragment.gameObject.SetActive(true);
@@ -106,7 +106,7 @@ public class CardInfo : MonoBehaviour
 		// 無色は個数が5分の1
 		if (card.CardData.Color == 0)
 		{
-			compositionNum = (int)(compositionNum / 5);
+			compositionNum = compositionNum / 5;
 		}
 
 		// 合成可能だったら

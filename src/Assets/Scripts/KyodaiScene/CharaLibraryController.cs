@@ -46,7 +46,7 @@ public class CharaLibraryController : BaseController {
                 if ( i > 0 )
                 {
                     Debugger.LogGreen("IN NEXT", i);
-                    obj = Instantiate( CharaWindow ) as GameObject;
+                    obj = Instantiate( CharaWindow );
                     obj.transform.parent = CharaWindow.transform.parent;
                 }
                 else

@@ -114,9 +114,7 @@ namespace Unlight.Models
 	{
 		public int Compare (AvatarPart x, AvatarPart y)
 		{
-			AvatarPart cx = (AvatarPart)x;
-			AvatarPart cy = (AvatarPart)y;
-			return cy.Type - cx.Type;
+			return y.Type - x.Type;
 		}
 	}
 
@@ -124,9 +122,7 @@ namespace Unlight.Models
 	{
 		public int Compare (AvatarPartInventory x, AvatarPartInventory y)
 		{
-			AvatarPart cx = (AvatarPart)x.AvatarPart;
-			AvatarPart cy = (AvatarPart)y.AvatarPart;
-			return cy.Type - cx.Type;
+			return y.AvatarPart.Type - x.AvatarPart.Type;
 		}
 	}
 
@@ -134,9 +130,7 @@ namespace Unlight.Models
 	{
 		public int Compare (AvatarPartInventory x, AvatarPartInventory y)
 		{
-			AvatarPart cx = (AvatarPart)x.AvatarPart;
-			AvatarPart cy = (AvatarPart)y.AvatarPart;
-			return cy.PartsID - cx.PartsID;
+			return y.AvatarPart.PartsID - x.AvatarPart.PartsID;
 		}
 	}
 }
