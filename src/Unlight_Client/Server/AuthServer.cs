@@ -22,7 +22,7 @@ public class AuthServer : Server
     {
         serverName = "Auth";
         command = new AuthCommand();
-        tv = command;
+        hostCommand = command;
     }
 
     /// <summary>

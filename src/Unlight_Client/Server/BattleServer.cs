@@ -30,7 +30,7 @@ public class BattleServer : SessionServer, IBattleServer
     {
         serverName = "Battle";
         command = new BattleCommand();
-        tv = command;
+        hostCommand = command;
     }
 
     protected override byte[] NegotiationCommand(int uid) { return command.CsNegotiation(uid); }

@@ -19,7 +19,7 @@ public class DataServer : SessionServer
     {
         serverName = "Data";
         command = new DataCommand();
-        tv = command;
+        hostCommand = command;
     }
 
     protected override byte[] NegotiationCommand(int uid) { return command.CsNegotiation(uid); }

@@ -22,7 +22,7 @@ public class LobbyServer : SessionServer
     {
         serverName = "Lobby";
         command = new LobbyCommand();
-        tv = command;
+        hostCommand = command;
     }
 
     protected override byte[] NegotiationCommand(int uid) { return command.CsNegotiation(uid); }

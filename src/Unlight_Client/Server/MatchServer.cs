@@ -33,7 +33,7 @@ public class MatchServer : SessionServer
     {
         serverName = "Match";
         command = new MatchCommand();
-        tv = command;
+        hostCommand = command;
     }
 
     protected override byte[] NegotiationCommand(int uid) { return command.CsNegotiation(uid); }

@@ -9,7 +9,7 @@ public class Server
     private static Server mInstance;
     protected Unlight.Network.Host host;
     public string serverName = "Server";
-    protected Unlight.Network.Command tv;
+    protected Unlight.Network.Command hostCommand;
     protected string _address;
     protected int _port;
 
@@ -60,7 +60,7 @@ public class Server
     {
         _address = address;
         _port = port;
-        host.Init(address, port, this.tv);
+        host.Init(address, port, this.hostCommand);
     }
 
     public bool Connected

@@ -77,7 +77,7 @@ public class TutorialServer : BattleServer
     {
         Do(Phase.Ready, () => { view.HideEntrantUI(Other, 0f); Game.Instance.SetUntouchable(true); });
         ShowInfo(Phase.ShowInfo1, 1);
-        state.AddCommand(Phase.WaitTap, () => Q(() => talk.TapBtn.SetActive(true)));
+        state.AddCommand(Phase.WaitTap, () => AfterAnimations(() => talk.TapBtn.SetActive(true)));
         HideInfo(Phase.HideInfo1);
         Talk(Phase.Turn1Talk1, Timing.Timing1_1);
         Do(Phase.Turn1PopTable, () => Mark(view.GetTable().GetTableWPos(0)));
@@ -214,7 +214,7 @@ public class TutorialServer : BattleServer
         Talk(Phase.Turn5Talk6, Timing.Timing5_6);
         ShowInfo(Phase.ShowInfo6, 6);
         Talk(Phase.Turn5Talk6_, Timing.Timing5_6_);
-        state.AddCommand(Phase.WaitDeckSelect, () => Q(() => AskStarterDeck(0)));
+        state.AddCommand(Phase.WaitDeckSelect, () => AfterAnimations(() => AskStarterDeck(0)));
         Talk(Phase.Turn5Talk6__, Timing.Timing5_6__);
         state.AddCommand(Phase.End, () =>
         {
@@ -227,14 +227,14 @@ public class TutorialServer : BattleServer
     /// <summary>
     /// クライアントの演出の後に行う (対戦サーバの知らせが届く順と同じ)
     /// </summary>
-    private static void Q(Action a)
+    private static void AfterAnimations(Action a)
     {
         BattleController.Instance.AddFunc(() => a());
     }
 
     private void Next()
     {
-        Q(() => state.NextPhase());
+        AfterAnimations(() => state.NextPhase());
     }
 
     /// <summary>
@@ -247,7 +247,7 @@ public class TutorialServer : BattleServer
 
     private void Then(Action[] steps, int i)
     {
-        Q(() =>
+        AfterAnimations(() =>
         {
             if (i == steps.Length)
             {
@@ -292,7 +292,7 @@ public class TutorialServer : BattleServer
     /// </summary>
     private void Talk(Phase p, Timing t)
     {
-        state.AddCommand(p, () => Q(() =>
+        state.AddCommand(p, () => AfterAnimations(() =>
         {
             Game.Instance.SetUntouchable(true);
             phrases.SetTiming(t);
@@ -363,7 +363,7 @@ public class TutorialServer : BattleServer
     /// </summary>
     private void Drop(Phase p, List<int[]> wanted, Action effect = null)
     {
-        state.AddCommand(p, () => Q(() =>
+        state.AddCommand(p, () => AfterAnimations(() =>
         {
             expect = wanted;
             onDrop = effect;
@@ -376,7 +376,7 @@ public class TutorialServer : BattleServer
 
     private void PushEndTurn(Phase p)
     {
-        state.AddCommand(p, () => Q(() =>
+        state.AddCommand(p, () => AfterAnimations(() =>
         {
             Game.Instance.SetUntouchable(false);
             Mark(view.GetTurnEndButtonPos());
@@ -390,7 +390,7 @@ public class TutorialServer : BattleServer
         if (match == null)
         {
             // 違うカードか置き先: カードは手札に戻る
-            Q(() =>
+            AfterAnimations(() =>
             {
                 Me.DropCardFailure(cardId, cardIndex);
                 Game.Instance.SetUntouchable(false);
@@ -409,7 +409,7 @@ public class TutorialServer : BattleServer
         {
             paid[distIndex] += point;
         }
-        Q(() =>
+        AfterAnimations(() =>
         {
             BattleController.Instance.StopTutorialCardEffect();
             Me.DropCardSucsess(cardId, cardIndex, distType, distIndex, point);
@@ -443,7 +443,7 @@ public class TutorialServer : BattleServer
         {
             return;
         }
-        Q(() =>
+        AfterAnimations(() =>
         {
             BattleController.Instance.StopTutorialMarkEffect();
             Game.Instance.EndPlayPhase();
