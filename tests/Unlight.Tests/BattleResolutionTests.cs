@@ -166,7 +166,14 @@ namespace Unlight.Tests
                             EngineHost.PointerDown(At(die.transform).x, At(die.transform).y);
                             EngineHost.PointerUp(At(die.transform).x, At(die.transform).y);
                             client.Until(() => server.Logged("ScEntrantSelectTmpDiceSuccessEvent"), "the die picked");
+                            var diceManager = TestClient.Find<DiceManager>();
+                            var rerolled = diceManager.GetComponentsInChildren<Dice>().Single(d => d.Index == 0 && d.name == "bace_dice");
+                            Vector3 rest = rerolled.transform.localPosition;
+                            float hidden = diceManager.transform.position.y, lowest = hidden;
                             Finish(client, "EntrantUI/selectEndButtonButton", () => server.Logged("ScTableChangeDiceEvent 0"));
+                            // the dice are shown, the die rerolled, and only once it lies at its place again are they hidden
+                            client.Until(() => (lowest = Mathf.Min(lowest, diceManager.transform.position.y)) < hidden - 4f && diceManager.transform.position.y > lowest, "the dice hidden again");
+                            Assert.Equal(rest, rerolled.transform.localPosition);
                             dice = true;
                         }
                         else if (power == 41 && !choice)

@@ -152,6 +152,7 @@ public class Dice : MonoBehaviour, IInputGesture
         sequence.AppendCallback(()=> {
             GetRollSequence(color, start, drop, end);//移動先を再設定する
         });
+        sequence.AppendInterval(0.1f + 1f + 0.08f + 0.03f);//GetRollSequenceの投げ直しが終わるまで待つ
 
         return sequence;
     }
