@@ -363,7 +363,7 @@ public class AvatarInfo : MonoBehaviour
         return transform.DOLocalMoveX(48, time);
     }
 
-	private readonly float LongTouchTime;
+	private readonly float LongTouchTime = 1.7f;
 
 	private float touchTime;
 

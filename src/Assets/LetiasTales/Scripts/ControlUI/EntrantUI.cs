@@ -106,7 +106,7 @@ public class EntrantUI : MonoBehaviour
 
   //UI操作システムプレイヤ側
   //バストキャンセル
-  readonly float LongTouchTime;
+  readonly float LongTouchTime = 1.7f;
   float touchTime;
   bool touchDown;
   bool longTouchDown;
