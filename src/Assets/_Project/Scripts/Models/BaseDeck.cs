@@ -13,8 +13,8 @@ namespace Unlight.Models {
 			private set { num = value; }
 		}
 		public void SetNum( int deckNum ) {
-			DispatchEvent( UpdateNumEvent );
 			num = deckNum;
+			DispatchEvent( UpdateNumEvent );
 		}
 	}
 
